@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// The drive stand-in on a pseudo-terminal pair: socat makes the line, the drive answers on
+    /// one end, <see cref="HostPort"/> is the end the program under test opens. Printed holds the
+    /// drive's printed lines (one per change it received).
+    /// </summary>
+    sealed class DriveRig : IDisposable
+    {
+        public static readonly string OutDir = Path.GetDirectoryName(new Uri(typeof(DriveRig).Assembly.CodeBase).LocalPath);
+        public readonly string Dir = Path.Combine(Path.GetTempPath(), "rig" + Guid.NewGuid().ToString("N"));
+        public string HostPort { get { return Path.Combine(Dir, "host"); } }
+        readonly List<string> printed = new List<string>();
+        readonly Process socat, drive;
+
+        public DriveRig(string seed, params string[] seedLines)
+        {
+            Directory.CreateDirectory(Dir);
+            string seedFile = Path.Combine(Dir, "drive.seed");
+            File.WriteAllLines(seedFile, File.ReadAllLines(Path.Combine(OutDir, seed)).Concat(seedLines));
+            socat = Start("socat", "pty,raw,echo=0,link=" + HostPort + " pty,raw,echo=0,link=" + Path.Combine(Dir, "drive"));
+            for (int i = 0; i < 100 && !File.Exists(Path.Combine(Dir, "drive")); i++) Thread.Sleep(50);
+            drive = Start("mono", Path.Combine(OutDir, "Drive.exe") + " " + seedFile + " --uss " + Path.Combine(Dir, "drive"));
+            drive.OutputDataReceived += (s, e) => { if (e.Data != null) lock (printed) printed.Add(e.Data); };
+            drive.BeginOutputReadLine();
+            for (int i = 0; i < 200 && !Printed.Contains("ready"); i++) Thread.Sleep(50);
+        }
+
+        public List<string> Printed { get { lock (printed) return printed.ToList(); } }
+        public List<string> Changes { get { return Printed.Where(l => l.StartsWith("P")).ToList(); } }
+
+        static Process Start(string file, string args)
+        {
+            var info = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
+            return Process.Start(info);
+        }
+
+        public void Dispose()
+        {
+            foreach (var p in new[] { drive, socat }) { try { p.Kill(); p.WaitForExit(); } catch (InvalidOperationException) { } }
+            Directory.Delete(Dir, true);
+        }
+    }
+
+    /// <summary>
+    /// Answers the message boxes shown on this thread while it lives, and records their texts.
+    /// Each box gets answer(text) or, where that gives None, its first button (OK or Yes).
+    /// </summary>
+    sealed class Dialogs : IDisposable
+    {
+        public readonly List<string> Texts = new List<string>();
+        readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 30 };
+        readonly HashSet<Form> answered = new HashSet<Form>();
+
+        public Dialogs(Func<string, DialogResult> answer = null)
+        {
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (f.GetType().Name != "MessageBoxForm" || !answered.Add(f)) continue;
+                    string text = (string)f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+                    Texts.Add(text);
+                    var buttons = (MessageBoxButtons)f.GetType().GetField("msgbox_buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+                    DialogResult r = answer == null ? DialogResult.None : answer(text);
+                    if (r == DialogResult.None) r = buttons == MessageBoxButtons.YesNo || buttons == MessageBoxButtons.YesNoCancel ? DialogResult.Yes : DialogResult.OK;
+                    f.DialogResult = r;
+                }
+            };
+            timer.Start();
+        }
+
+        public string Last { get { return Texts.LastOrDefault(); } }
+
+        public void Dispose() { timer.Dispose(); }
+    }
+
+    static class Ui
+    {
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+    }
+}
