@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts one program of the project against the stand-ins of stubs/ (see README.md):
-#   bash run.sh writeonline
+#   bash run.sh writeonline | tuning
 # The drive stand-in and the serial line run while the program runs; the program works in build/run.
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -27,6 +27,11 @@ case "${1:-}" in
   writeonline)
     line g120xa.seed
     mono "$root/002_G120XAOnebuttontuning/src/G120XA_WriteOnline/bin/Debug/net48/G120XA_WriteOnline.exe" ;;
+  tuning)
+    # The device list is read from C:\Siemens Drive\ (on Linux: a file of that name in build/run).
+    cp "$root/002_G120XAOnebuttontuning/src/G120XA_Onebuttontuning/G120XA_Device_List.xlsm" 'C:\Siemens Drive\G120XA_Device_List.xlsm'
+    line g120xa.seed
+    mono "$root/examples/TuningOverUss/bin/Debug/net48/TuningOverUss.exe" "$run/host" ;;
   *)
-    echo "usage: bash run.sh writeonline" >&2; exit 2 ;;
+    echo "usage: bash run.sh writeonline | tuning" >&2; exit 2 ;;
 esac

@@ -24,6 +24,7 @@ namespace Tests
         public string HostPort { get { return Path.Combine(Dir, "host"); } }
         readonly List<string> printed = new List<string>();
         readonly Process socat, drive;
+        readonly string workingDirectory = Environment.CurrentDirectory;
 
         public DriveRig(string seed, params string[] seedLines)
         {
@@ -36,10 +37,24 @@ namespace Tests
             drive.OutputDataReceived += (s, e) => { if (e.Data != null) lock (printed) printed.Add(e.Data); };
             drive.BeginOutputReadLine();
             for (int i = 0; i < 200 && !Printed.Contains("ready"); i++) Thread.Sleep(50);
+            Environment.CurrentDirectory = Dir;
+        }
+
+        /// <summary>Copies a file of the test output folder into the working directory as name.</summary>
+        public void Place(string file, string name)
+        {
+            File.Copy(Path.Combine(OutDir, file), Path.Combine(Dir, name), true);
         }
 
         public List<string> Printed { get { lock (printed) return printed.ToList(); } }
         public List<string> Changes { get { return Printed.Where(l => l.StartsWith("P")).ToList(); } }
+
+        /// <summary>The value last written to parameter[index] ("P304[0]"), as the drive printed it.</summary>
+        public string Held(string parameter)
+        {
+            string line = Changes.LastOrDefault(l => l.StartsWith(parameter + " = "));
+            return line == null ? null : line.Substring(parameter.Length + 3).Split(' ')[0];
+        }
 
         static Process Start(string file, string args)
         {
@@ -49,6 +64,7 @@ namespace Tests
 
         public void Dispose()
         {
+            Environment.CurrentDirectory = workingDirectory;
             foreach (var p in new[] { drive, socat }) { try { p.Kill(); p.WaitForExit(); } catch (InvalidOperationException) { } }
             Directory.Delete(Dir, true);
         }

@@ -317,6 +317,9 @@ namespace G120XA_Onebuttontuning
                     MessageBox.Show("参数P2098initialize写入失败");
                     return;
                 }
+                // Compare confirms slots in rising order and is now past 102; the frames below
+                // continue at slot 11.
+                compare = 11;
                 string t1_on = "02120233480000082EFC000400000000000000";
                 result[11] = string.Join(" ", Regex.Matches(t1_on, "..").Cast<Match>().ToList());
                 sp1.Write(spWrite(result[11]), 0, 20);
