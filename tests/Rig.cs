@@ -13,30 +13,18 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The drive stand-in on a pseudo-terminal pair: socat makes the line, the drive answers on
-    /// one end, <see cref="HostPort"/> is the end the program under test opens. Printed holds the
-    /// drive's printed lines (one per change it received).
+    /// A fresh working directory for a test (the files' C:\Siemens Drive\ paths name files in it),
+    /// made current while the test runs.
     /// </summary>
-    sealed class DriveRig : IDisposable
+    class WorkDir : IDisposable
     {
-        public static readonly string OutDir = Path.GetDirectoryName(new Uri(typeof(DriveRig).Assembly.CodeBase).LocalPath);
+        public static readonly string OutDir = Path.GetDirectoryName(new Uri(typeof(WorkDir).Assembly.CodeBase).LocalPath);
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "rig" + Guid.NewGuid().ToString("N"));
-        public string HostPort { get { return Path.Combine(Dir, "host"); } }
-        readonly List<string> printed = new List<string>();
-        readonly Process socat, drive;
         readonly string workingDirectory = Environment.CurrentDirectory;
 
-        public DriveRig(string seed, params string[] seedLines)
+        public WorkDir()
         {
             Directory.CreateDirectory(Dir);
-            string seedFile = Path.Combine(Dir, "drive.seed");
-            File.WriteAllLines(seedFile, File.ReadAllLines(Path.Combine(OutDir, seed)).Concat(seedLines));
-            socat = Start("socat", "pty,raw,echo=0,link=" + HostPort + " pty,raw,echo=0,link=" + Path.Combine(Dir, "drive"));
-            for (int i = 0; i < 100 && !File.Exists(Path.Combine(Dir, "drive")); i++) Thread.Sleep(50);
-            drive = Start("mono", Path.Combine(OutDir, "Drive.exe") + " " + seedFile + " --uss " + Path.Combine(Dir, "drive"));
-            drive.OutputDataReceived += (s, e) => { if (e.Data != null) lock (printed) printed.Add(e.Data); };
-            drive.BeginOutputReadLine();
-            for (int i = 0; i < 200 && !Printed.Contains("ready"); i++) Thread.Sleep(50);
             Environment.CurrentDirectory = Dir;
         }
 
@@ -44,6 +32,41 @@ namespace Tests
         public void Place(string file, string name)
         {
             File.Copy(Path.Combine(OutDir, file), Path.Combine(Dir, name), true);
+        }
+
+        public virtual void Dispose()
+        {
+            Environment.CurrentDirectory = workingDirectory;
+            Directory.Delete(Dir, true);
+        }
+    }
+
+    /// <summary>
+    /// The drive stand-in on a pseudo-terminal pair: socat makes the line, the drive answers on
+    /// one end, <see cref="HostPort"/> is the end the program under test opens. With s7 it also
+    /// answers S7 on 127.0.0.1:102, its parameters defined by the G120XA parameter list. Printed
+    /// holds the drive's printed lines (one per change it received).
+    /// </summary>
+    sealed class DriveRig : WorkDir
+    {
+        public const string ParameterList = "G120XA parameter list-202008_V1.03Cn.xlsx";
+        public string HostPort { get { return Path.Combine(Dir, "host"); } }
+        readonly List<string> printed = new List<string>();
+        readonly Process socat, drive;
+
+        public DriveRig(string seed, params string[] seedLines) : this(seed, false, seedLines) { }
+
+        public DriveRig(string seed, bool s7, params string[] seedLines)
+        {
+            string seedFile = Path.Combine(Dir, "drive.seed");
+            File.WriteAllLines(seedFile, File.ReadAllLines(Path.Combine(OutDir, seed)).Concat(seedLines));
+            socat = Start("socat", "pty,raw,echo=0,link=" + HostPort + " pty,raw,echo=0,link=" + Path.Combine(Dir, "drive"));
+            for (int i = 0; i < 100 && !File.Exists(Path.Combine(Dir, "drive")); i++) Thread.Sleep(50);
+            string options = " --uss " + Path.Combine(Dir, "drive") + (s7 ? " --s7 127.0.0.1:102 --list \"" + Path.Combine(OutDir, ParameterList) + "\"" : "");
+            drive = Start("mono", Path.Combine(OutDir, "Drive.exe") + " " + seedFile + options);
+            drive.OutputDataReceived += (s, e) => { if (e.Data != null) lock (printed) printed.Add(e.Data); };
+            drive.BeginOutputReadLine();
+            for (int i = 0; i < 200 && !Printed.Contains("ready"); i++) Thread.Sleep(50);
         }
 
         public List<string> Printed { get { lock (printed) return printed.ToList(); } }
@@ -62,11 +85,10 @@ namespace Tests
             return Process.Start(info);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            Environment.CurrentDirectory = workingDirectory;
             foreach (var p in new[] { drive, socat }) { try { p.Kill(); p.WaitForExit(); } catch (InvalidOperationException) { } }
-            Directory.Delete(Dir, true);
+            base.Dispose();
         }
     }
 

@@ -57,6 +57,23 @@ namespace Drive
             }
         }
 
+        /// <summary>
+        /// Defines every parameter of a parameter list workbook (first sheet: a header row, then
+        /// number with its r/p letter in column A and data type in column C) with the value 0.
+        /// </summary>
+        public void LoadList(string path)
+        {
+            NPOI.SS.UserModel.IWorkbook book;
+            using (var file = File.OpenRead(path)) book = NPOI.SS.UserModel.WorkbookFactory.Create(file);
+            NPOI.SS.UserModel.ISheet sheet = book.GetSheetAt(0);
+            for (int r = 1; r <= sheet.LastRowNum; r++)
+            {
+                NPOI.SS.UserModel.IRow row = sheet.GetRow(r);
+                if (row == null || row.GetCell(0) == null) continue;
+                Define(new Parameter { Number = int.Parse(row.GetCell(0).ToString().TrimStart('r', 'p', 'R', 'P')), Type = row.GetCell(2).ToString().ToUpperInvariant() });
+            }
+        }
+
         public void Define(Parameter p) { parameters[p.Number] = p; }
 
         public Parameter Find(int number)

@@ -29,7 +29,7 @@ namespace G120XAPN_Commission
         private void button1_Click(object sender, EventArgs e)
         {
             Onebuttontuing onebuttontuning= new Onebuttontuing();
-            onebuttontuning.OneButtonTuning("192.168.0.123");
+            onebuttontuning.OneButtonTuning(System.Configuration.ConfigurationManager.AppSettings["G120XAAddress"]);
         }
 
         public System.Data.DataTable ReadExcelFile(string filePath)
@@ -93,7 +93,7 @@ namespace G120XAPN_Commission
         {
             UploadParameter uploadParameter = new UploadParameter();
             // Both buttons target the same fixed drive address.
-            uploadParameter.Upload_cn("192.168.0.123");
+            uploadParameter.Upload_cn(System.Configuration.ConfigurationManager.AppSettings["G120XAAddress"]);
 
         }
 
