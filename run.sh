@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts one program of the project against the stand-ins of stubs/ (see README.md):
-#   bash run.sh writeonline | tuning | commission
+#   bash run.sh writeonline | tuning | commission | parameters
 # The drive stand-in and the serial line run while the program runs; the program works in build/run.
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -58,6 +58,9 @@ case "${1:-}" in
   commission)
     s7
     program G120XAPN_Commission ;;
+  parameters)
+    s7
+    program G120XAPN_parameter_modify ;;
   *)
-    echo "usage: bash run.sh writeonline | tuning | commission" >&2; exit 2 ;;
+    echo "usage: bash run.sh writeonline | tuning | commission | parameters" >&2; exit 2 ;;
 esac
