@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts one program of the project against the stand-ins of stubs/ (see README.md):
-#   bash run.sh writeonline | tuning | commission | parameters
+#   bash run.sh writeonline | tuning | commission | parameters | v20
 # The drive stand-in and the serial line run while the program runs; the program works in build/run.
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -61,6 +61,14 @@ case "${1:-}" in
   parameters)
     s7
     program G120XAPN_parameter_modify ;;
+  v20)
+    # The list is read from the folder above the working directory, the backup is written to
+    # C:\Siemens Drive\ (on Linux: a file of that name in build/run).
+    v20=$root/004_V20ParameterUploadcn/src
+    cp "$v20/V20 parameter list-202005_V3.97Cn.xlsx" "$root/build/"
+    cp "$v20/V20 parameter backup.xlsx" 'C:\Siemens Drive\V20 parameter backup.xlsx'
+    line v20.seed
+    mono "$root/examples/V20Upload/bin/Debug/net48/V20Upload.exe" "$run/host" ;;
   *)
-    echo "usage: bash run.sh writeonline | tuning | commission | parameters" >&2; exit 2 ;;
+    echo "usage: bash run.sh writeonline | tuning | commission | parameters | v20" >&2; exit 2 ;;
 esac

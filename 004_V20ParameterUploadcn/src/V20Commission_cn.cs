@@ -237,7 +237,7 @@ namespace V20_Parameter_Upload_cn
 
             // The Excel process only exits after the COM object is released and a collection has
             // run.
-            Marshal.ReleaseComObject(xApp);
+            if (Marshal.IsComObject(xApp)) Marshal.ReleaseComObject(xApp);
             var gen = GC.GetGeneration(xApp);
             xApp = null;
             GC.Collect(gen);
