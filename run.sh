@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts one program of the project against the stand-ins of stubs/ (see README.md):
-#   bash run.sh writeonline | tuning | commission | parameters | v20
+#   bash run.sh writeonline | tuning | commission | parameters | v20 | s210 true | s210 false <project file>
 # The drive stand-in and the serial line run while the program runs; the program works in build/run.
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -69,6 +69,12 @@ case "${1:-}" in
     cp "$v20/V20 parameter backup.xlsx" 'C:\Siemens Drive\V20 parameter backup.xlsx'
     line v20.seed
     mono "$root/examples/V20Upload/bin/Debug/net48/V20Upload.exe" "$run/host" ;;
+  s210)
+    # The device list is read from C:\Siemens Drive\ (on Linux: a folder and a file of those names
+    # in build/run); the engineering host stand-in makes projects under C:/Siemens Drive.
+    mkdir -p 'C:\Siemens Drive'
+    cp "$root/001_DriveS210/src/S210_Device_List.xlsx" 'C:\Siemens Drive\S210_Device_List.xlsx'
+    mono "$root/examples/S210Create/bin/Debug/net48/S210Create.exe" "${@:2}" ;;
   *)
-    echo "usage: bash run.sh writeonline | tuning | commission | parameters | v20" >&2; exit 2 ;;
+    echo "usage: bash run.sh writeonline | tuning | commission | parameters | v20 | s210 true | s210 false <project file>" >&2; exit 2 ;;
 esac
