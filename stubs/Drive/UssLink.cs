@@ -64,7 +64,7 @@ namespace Drive
             }
         }
 
-        public byte[] Answer(byte[] t)
+        byte[] Answer(byte[] t)
         {
             int pweBytes = t[1] - 6 - store.PzdBytes;
             if (t.Length < 8 || (pweBytes != 2 && pweBytes != 4) || Bcc(t, t.Length - 1) != t[t.Length - 1]) return null;

@@ -1,11 +1,11 @@
-// Stand-in for the engineering host (the TIA Portal engineering system, driven through its
-// Siemens.Engineering API), which is the maker's and not to be had. It has the namespaces, types
-// and members that S210DAL uses and no others, holds the project in memory and prints one line for
-// each change it receives, so a run shows the project it built. Paths are read as the host reads
-// them on Windows, with a backslash separating folders. A new S210 device carries a drive (its
-// default motor, then its drive interface, which offers download and going online) and a PROFINET
-// station whose interface holds the network node; its drive object carries main telegram 105 and
-// parameters named p<number> (with an optional [index]).
+// Stand-in for the engineering host (driven through its Siemens.Engineering API), which is the
+// maker's and not to be had. It has the namespaces, types and members that S210DAL uses and no
+// others, holds the project in memory and prints one line for each change it receives, so a run
+// shows the project it built. Paths are read as the host reads them on Windows, with a backslash
+// separating folders. A new S210 device carries a drive (its default motor, then its drive
+// interface, which offers download and going online) and a PROFINET station whose interface holds
+// the network node; its drive object carries main telegram 105 and parameters named p<number>
+// (with an optional [index]).
 using System;
 using System.Collections.Generic;
 using System.IO;
