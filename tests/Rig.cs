@@ -45,13 +45,14 @@ namespace Tests
     /// The drive stand-in on a pseudo-terminal pair: socat makes the line, the drive answers on
     /// one end, <see cref="HostPort"/> is the end the program under test opens. With s7 it also
     /// answers S7 on 127.0.0.1:102, its parameters defined by the G120XA parameter list. Printed
-    /// holds the drive's printed lines (one per change it received).
+    /// holds the drive's printed lines (one per change it received). They go to a file, so that
+    /// a change the drive printed before it answered is there when the answer has come.
     /// </summary>
     sealed class DriveRig : WorkDir
     {
         public const string ParameterList = "G120XA parameter list-202008_V1.03Cn.xlsx";
         public string HostPort { get { return Path.Combine(Dir, "host"); } }
-        readonly List<string> printed = new List<string>();
+        readonly string output;
         readonly Process socat, drive;
 
         public DriveRig(string seed, params string[] seedLines) : this(seed, false, seedLines) { }
@@ -62,14 +63,23 @@ namespace Tests
             File.WriteAllLines(seedFile, File.ReadAllLines(Path.Combine(OutDir, seed)).Concat(seedLines));
             socat = Start("socat", "pty,raw,echo=0,link=" + HostPort + " pty,raw,echo=0,link=" + Path.Combine(Dir, "drive"));
             for (int i = 0; i < 100 && !File.Exists(Path.Combine(Dir, "drive")); i++) Thread.Sleep(50);
-            string options = " --uss " + Path.Combine(Dir, "drive") + (s7 ? " --s7 127.0.0.1:102 --list \"" + Path.Combine(OutDir, ParameterList) + "\"" : "");
-            drive = Start("mono", Path.Combine(OutDir, "Drive.exe") + " " + seedFile + options);
-            drive.OutputDataReceived += (s, e) => { if (e.Data != null) lock (printed) printed.Add(e.Data); };
-            drive.BeginOutputReadLine();
+            output = Path.Combine(Dir, "drive.out");
+            string command = "exec mono '" + Path.Combine(OutDir, "Drive.exe") + "' '" + seedFile + "' --uss '" + Path.Combine(Dir, "drive") + "'"
+                + (s7 ? " --s7 127.0.0.1:102 --list '" + Path.Combine(OutDir, ParameterList) + "'" : "") + " > '" + output + "'";
+            drive = Start("sh", "-c \"" + command + "\"");
             for (int i = 0; i < 200 && !Printed.Contains("ready"); i++) Thread.Sleep(50);
         }
 
-        public List<string> Printed { get { lock (printed) return printed.ToList(); } }
+        public List<string> Printed
+        {
+            get
+            {
+                using (var file = new FileStream(output, FileMode.OpenOrCreate, FileAccess.Read, FileShare.ReadWrite))
+                using (var reader = new StreamReader(file))
+                    return reader.ReadToEnd().Split('\n').Where(l => l.Length > 0).ToList();
+            }
+        }
+
         public List<string> Changes { get { return Printed.Where(l => l.StartsWith("P")).ToList(); } }
 
         /// <summary>The value last written to parameter[index] ("P304[0]"), as the drive printed it.</summary>
@@ -79,10 +89,9 @@ namespace Tests
             return line == null ? null : line.Substring(parameter.Length + 3).Split(' ')[0];
         }
 
-        static Process Start(string file, string args)
+        static Process Start(string file, string arguments)
         {
-            var info = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            return Process.Start(info);
+            return Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false });
         }
 
         public override void Dispose()
