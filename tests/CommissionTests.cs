@@ -14,10 +14,10 @@ namespace Tests
         const string ParameterList = @"C:\Siemens Drive\G120XA parameter list-202008_V1.03Cn.xlsx";
         const string Output = @"C:\Siemens Drive\OutputExcel.xlsx";
 
-        static Dialogs Press(string button, string deviceList = "G120XA_Device_List.xlsm")
+        static Dialogs Press(WorkDir dir, string button, string deviceList = "G120XA_Device_List.xlsm")
         {
-            File.Copy(Path.Combine(WorkDir.OutDir, deviceList), DeviceList, true);
-            File.Copy(Path.Combine(WorkDir.OutDir, DriveRig.ParameterList), ParameterList, true);
+            dir.Place(deviceList, DeviceList);
+            dir.Place(DriveRig.ParameterList, ParameterList);
             using (var dialogs = new Dialogs())
             using (var window = new test_window())
             {
@@ -32,7 +32,7 @@ namespace Tests
         {
             using (var drive = new DriveRig("g120xa.seed", true))
             {
-                Dialogs dialogs = Press("button1");
+                Dialogs dialogs = Press(drive, "button1");
                 Assert.Equal("一键调试完成", dialogs.Last);
                 Assert.Equal("400", drive.Held("P304[0]"));
                 Assert.Equal("15.2", drive.Held("P305[0]"));
@@ -50,7 +50,7 @@ namespace Tests
         {
             using (var drive = new DriveRig("g120xa.seed", true, "r47 I16 1"))
             {
-                Dialogs dialogs = Press("button1");
+                Dialogs dialogs = Press(drive, "button1");
                 Assert.Equal("优化未完成，请检查变频器r2状态，并重新开始", dialogs.Last);
                 Assert.Contains("P1910[0] = 1 (DO 2)", drive.Changes);
                 Assert.Equal("0", drive.Held("P1910[0]"));
@@ -64,7 +64,7 @@ namespace Tests
         {
             using (var drive = new DriveRig("g120xa.seed", true, "p1082 Float 1234.5", "r899 U16 0x31", "p840 U32 0x02D2FC03"))
             {
-                Press("button2");
+                Press(drive, "button2");
                 ISheet sheet;
                 using (var file = File.OpenRead(Output)) sheet = new XSSFWorkbook(file).GetSheetAt(0);
                 string Cell(string number, int column)
@@ -83,10 +83,10 @@ namespace Tests
         [Fact]
         public void WritesNothingWithoutADrive()
         {
-            using (new WorkDir())
+            using (var dir = new WorkDir())
             {
-                Assert.Equal("无法建立与G120XA变频器的通讯，请检查设备状态", Press("button1").Last);
-                Assert.Equal("无法建立与G120XA变频器的通讯，请检查设备状态", Press("button2").Last);
+                Assert.Equal("无法建立与G120XA变频器的通讯，请检查设备状态", Press(dir, "button1").Last);
+                Assert.Equal("无法建立与G120XA变频器的通讯，请检查设备状态", Press(dir, "button2").Last);
                 Assert.False(File.Exists(Output));
             }
         }
@@ -96,7 +96,7 @@ namespace Tests
         {
             using (var drive = new DriveRig("g120xa.seed", true))
             {
-                Dialogs dialogs = Press("button1", "G120XA_Device_List_P304_text.xlsm");
+                Dialogs dialogs = Press(drive, "button1", "G120XA_Device_List_P304_text.xlsm");
                 Assert.Equal(new[] { "P304输入数据格式有误，请检查并重新开始一键调试" }, dialogs.Texts);
                 Assert.Empty(drive.Changes);
             }
