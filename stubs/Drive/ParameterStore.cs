@@ -1,3 +1,4 @@
+// Part of the stand-in for the drive (a G120XA or a V20, a device that is not here): its parameters.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

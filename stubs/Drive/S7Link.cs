@@ -1,3 +1,4 @@
+// Part of the stand-in for the drive (a G120XA, a device that is not here): its S7 link.
 using System;
 using System.Collections.Generic;
 using System.IO;

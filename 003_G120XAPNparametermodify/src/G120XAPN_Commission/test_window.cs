@@ -92,7 +92,7 @@ namespace G120XAPN_Commission
         private void button2_Click(object sender, EventArgs e)
         {
             UploadParameter uploadParameter = new UploadParameter();
-            // Both buttons target the same fixed drive address.
+            // Both buttons target the drive address of the G120XAAddress setting.
             uploadParameter.Upload_cn(System.Configuration.ConfigurationManager.AppSettings["G120XAAddress"]);
 
         }

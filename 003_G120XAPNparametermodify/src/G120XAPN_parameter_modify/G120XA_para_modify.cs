@@ -1050,6 +1050,12 @@ namespace G120XAPN_parameter_modify
             if (dataGridView1.Rows[Paralist_Row].Cells[3].Value != null)
             {
                 parmeterValue = dataGridView1.Rows[Paralist_Row].Cells[3].Value.ToString();
+                // The check and the write take the edited row's own parameter, data type and index.
+                if (dataGridView1.Rows[Paralist_Row].Cells[0].Value != null && para_row_location(dataGridView1.Rows[Paralist_Row].Cells[0].Value.ToString().Replace("r", "").Replace("p", "").Trim()))
+                {
+                    data_type = dt.Rows[para_RowNum][1].ToString().Contains("BI:") || dt.Rows[para_RowNum][1].ToString().Contains("CI:") ? "BICO" : dt.Rows[para_RowNum][2].ToString();
+                }
+                paraIndex = dataGridView1.Rows[Paralist_Row].Cells[2].Value == null ? "0" : dataGridView1.Rows[Paralist_Row].Cells[2].Value.ToString();
                 Precondition = check_wrp_precondition();
             }
             // Writes only when the value differs from the one captured in CellBeginEdit and
