@@ -98,6 +98,29 @@ namespace Tests
         }
 
         [Fact]
+        public void StopsWhenTheDeviceListCannotBeRead()
+        {
+            using (var dir = new WorkDir())
+            using (var dialogs = new Dialogs())
+            {
+                Directory.CreateDirectory(@"C:\Siemens Drive");
+                File.WriteAllText(@"C:\Siemens Drive\S210_Device_List.xlsx", "no workbook");
+                Assert.False(new S210DAL().BeginCreatS210(true, null));
+                Assert.StartsWith("数据绑定 Excel 失败！失败原因：", dialogs.Last);
+            }
+        }
+
+        [Fact]
+        public void BuildsTheDriveWhileItsLogFileIsLocked()
+        {
+            string log = AppDomain.CurrentDomain.BaseDirectory + "Log\\" + DateTime.Now.ToString("yyyy-MM-dd") + ".txt";
+            using (var dir = new WorkDir())
+            using (var dialogs = new Dialogs(text => text == Download ? DialogResult.No : DialogResult.None))
+            using (new FileStream(log, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None))
+                Assert.Contains("device created: S210 ", Run(dir, true, null));
+        }
+
+        [Fact]
         public void BacksUpAnExistingProjectFolder()
         {
             using (var dir = new WorkDir())

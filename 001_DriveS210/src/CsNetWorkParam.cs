@@ -49,9 +49,10 @@ namespace Drive_S210
 
                     System.Net.NetworkInformation.PhysicalAddress pAddress = hInterface.GetPhysicalAddress();
                     // Puts a colon after every two hex characters, so "001B1C2D3E4F" becomes
-                    // "00:1B:1C:2D:3E:4F:". The next line drops the trailing colon.
+                    // "00:1B:1C:2D:3E:4F:". The next line drops the trailing colon; an interface
+                    // without a physical address gives an empty string.
                     string macAddress = Regex.Replace(pAddress.ToString(), ".{2}", "$0:");
-                    string mac = macAddress.Remove(macAddress.Length - 1);
+                    string mac = macAddress.TrimEnd(':');
                     temp.Mac = mac;
 
 

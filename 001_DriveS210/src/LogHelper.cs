@@ -42,16 +42,23 @@ namespace Drive_S210
             catch (IOException ex)
             {
                 // On an IOException, the exception text goes to the same daily file in the same
-                // block layout.
-                using (StreamWriter sw = File.AppendText(Logname))
+                // block layout. If the file still cannot be written, the entry is dropped rather
+                // than the caller stopped.
+                try
                 {
-                    sw.WriteLine("异常：" + ex.Message);
-                    sw.WriteLine("时间：" + DateTime.Now.ToString("yyy-MM-dd HH:mm:ss"));
-                    sw.WriteLine("**************************************************");
-                    sw.WriteLine();
-                    sw.Flush();
-                    sw.Close();
-                    sw.Dispose();
+                    using (StreamWriter sw = File.AppendText(Logname))
+                    {
+                        sw.WriteLine("异常：" + ex.Message);
+                        sw.WriteLine("时间：" + DateTime.Now.ToString("yyy-MM-dd HH:mm:ss"));
+                        sw.WriteLine("**************************************************");
+                        sw.WriteLine();
+                        sw.Flush();
+                        sw.Close();
+                        sw.Dispose();
+                    }
+                }
+                catch (IOException)
+                {
                 }
 
             }

@@ -91,6 +91,10 @@ namespace Drive_S210
                 tiaPortal = new TiaPortal(TiaPortalMode.WithoutUserInterface);
                 projects = tiaPortal.Projects;
                 MyNewProject(rootPath);
+                if (tiaProject == null)
+                {
+                    return Result;
+                }
             }
             if (dr_ok == false)
             {
@@ -115,6 +119,11 @@ namespace Drive_S210
             // version, motor order number, main telegram and torque telegram. Parameters start at
             // row 8.
             DataTable dt = ReadAnySheetofExcel(path, "sheet" + Convert.ToString(1));
+            // The list could not be read; ReadAnySheetofExcel has shown why.
+            if (dt == null)
+            {
+                return Result;
+            }
             s210Model.DriveOrderNo = dt.Rows[3][2].ToString();//x要修改
             // Characters 15 and 17 become the wildcard "x". The cell must hold at least 18
             // characters, or Remove throws.
@@ -195,6 +204,8 @@ namespace Drive_S210
                     try
                     {
                         DeviceCreat(s210Model);
+                        logHelper.WriteLog(s210Model.DriveName + " 创建驱动成功！");
+                        Result = true;
                     }
                     catch (Exception ex)
                     {
@@ -202,20 +213,20 @@ namespace Drive_S210
                         logHelper.WriteLog(ex.Message);
                         MessageBox.Show(ex.Message, "操作提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
-                    logHelper.WriteLog(s210Model.DriveName + " 创建驱动成功！");
                     // The IP advances even when creation threw, so addresses stay tied to the
-                    // suffix number.
+                    // suffix number. Result is true when at least one drive was created.
                     s210Model.DriveIP = IPAdd(s210Model.DriveIP);
                     DrivecountNum1 = DrivecountNum1 + 1;
 
                 } while (DrivecountNum1 < DriveCount1 + 1);
-                Result = true;
             }
             else
             {
                 try
                 {
                     DeviceCreat(s210Model);
+                    logHelper.WriteLog(s210Model.DriveName + " 创建驱动成功！");
+                    Result = true;
                 }
                 catch (Exception ex)
                 {
@@ -223,8 +234,6 @@ namespace Drive_S210
                     logHelper.WriteLog(ex.Message);
                     MessageBox.Show(ex.Message, "操作提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
-                logHelper.WriteLog(s210Model.DriveName + " 创建驱动成功！");
-                Result = true;
             }
 
             return Result;
@@ -367,7 +376,7 @@ namespace Drive_S210
 
     private void MyNewProject(string dirInfo)
         {
-            // On failure only a message is shown, and tiaProject keeps its previous value.
+            // On failure a message is shown and tiaProject is cleared, so the caller stops.
             DirectoryInfo targetDir = new DirectoryInfo(dirInfo);
             try
             {
@@ -376,6 +385,7 @@ namespace Drive_S210
             }
             catch (System.Exception ex1)
             {
+                tiaProject = null;
                 MessageBox.Show("项目无法创建的原因：" + @ex1.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
             }
 
@@ -413,13 +423,14 @@ namespace Drive_S210
         {
             //建立连线到EXCEL档
             DataSet wb = null;
+            OleDbConnection myConn = null;
             try
             {
                 string strCon = null;
                 // Needs the ACE OLE DB 12.0 provider. The sheet is addressed as [sheetName$].
                 strCon = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=Excel 12.0";
 
-                OleDbConnection myConn = new OleDbConnection(strCon);
+                myConn = new OleDbConnection(strCon);
                 myConn.Open();
                 string strCom = "select * from [" + sheetName + "$]";
                 OleDbDataAdapter adapter = null;
@@ -432,7 +443,11 @@ namespace Drive_S210
             {
                 MessageBox.Show("数据绑定 Excel 失败！失败原因：" + ex.Message, "提示信息", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
-            return wb.Tables[sheetName];
+            finally
+            {
+                if (myConn != null) myConn.Close();
+            }
+            return wb != null ? wb.Tables[sheetName] : null;
         }
 
         /// <summary>
