@@ -89,6 +89,12 @@ namespace Tests
             return line == null ? null : line.Substring(parameter.Length + 3).Split(' ')[0];
         }
 
+        /// <summary>Stops (true) or resumes (false) the drive, a drive that does not answer for a while.</summary>
+        public void Pause(bool stop)
+        {
+            Start("kill", (stop ? "-STOP " : "-CONT ") + drive.Id).WaitForExit();
+        }
+
         static Process Start(string file, string arguments)
         {
             return Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false });

@@ -45,6 +45,42 @@ namespace Tests
                 Ui.Field<Button>(form, "button4").PerformClick();
                 Assert.Equal("参数保存成功", dialogs.Last);
                 Assert.Equal("P971[0] = 1 (DO 1)", drive.Changes.Last());
+
+                // The save's reply is never read; it must not put the later writes out of step.
+                value.Text = "1100";
+                change.PerformClick();
+                value.Text = "1200";
+                change.PerformClick();
+                Assert.Equal("设置成功", dialogs.Last);
+                Assert.Single(drive.Changes, c => c == "P1082[0] = 1200 (DO 2)");
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void ReadsAParameterChosenBeforeThePortWasOpened()
+        {
+            using (var drive = new DriveRig("g120xa.seed"))
+            using (var dialogs = new Dialogs(text =>
+            {
+                // The drive answers again only once the read has timed out and OK is chosen.
+                if (text == "检查数据线连接以及串口配置") drive.Pause(false);
+                return DialogResult.OK;
+            }))
+            {
+                var form = new WriteOnline();
+                form.Show();
+                var parameter = Ui.Field<ComboBox>(form, "ParametercomboBox2");
+                parameter.SelectedItem = "P1082";
+                Ui.Field<ComboBox>(form, "cmbPort").Text = drive.HostPort;
+                Ui.Field<Button>(form, "button2").PerformClick();
+                parameter.SelectedItem = "P1120";
+                Assert.Equal("10.000", Ui.Field<Label>(form, "label1").Text);
+
+                drive.Pause(true);
+                parameter.SelectedItem = "P1310";
+                Assert.Equal(new[] { "检查数据线连接以及串口配置" }, dialogs.Texts);
+                Assert.Equal("50.000", Ui.Field<Label>(form, "label1").Text);
                 form.Close();
             }
         }

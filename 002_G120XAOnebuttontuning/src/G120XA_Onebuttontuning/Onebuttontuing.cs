@@ -70,8 +70,10 @@ namespace G120XA_Onebuttontuning
             sp1.RtsEnable = true;
             sp1.WriteTimeout = 3000;
             sp1.ReadTimeout = 3000;
-            // Resets Compare's cursor so each run confirms frames starting from slot 0.
+            // Resets Compare's cursor and empties every slot, so each run confirms only its own
+            // frames, starting from slot 0.
             compare = 0;
+            Array.Clear(result, 0, result.Length);
             try
             {
                 // If opening fails, only a message appears. The run still reads the spreadsheet
@@ -86,6 +88,12 @@ namespace G120XA_Onebuttontuning
             }
             sp1.ReceivedBytesThreshold = 12;
             DataTable dt = ReadSheet1ofExcel(path);
+            // The list could not be read; ReadSheet1ofExcel has shown why.
+            if (dt == null)
+            {
+                sp1.Close();
+                return;
+            }
             // Row 8 selects the preset, and its raw text must be a plain integer. The same cell is
             // read again as k before the preset branches, so the row count chosen here matches the
             // branch taken.
@@ -351,6 +359,8 @@ namespace G120XA_Onebuttontuning
                     MessageBox.Show("参数P2099写入失败");
                     return;
                 }
+                // Asks the drive again: a fault may have come up since the test started.
+                isnofault = NoFault();
                 while (isnofault)
                 {
                     isnofault = NoFault();
@@ -372,7 +382,7 @@ namespace G120XA_Onebuttontuning
                 //等待设备就绪判断
                 bool deviceready=false;
                 // Polls until Deviceready returns false, that is, until the status digit is none
-                // of F, 6, E, 7 or 3. This loop has no attempt limit of its own.
+                // of F, 6, E, 7 or 3, or Deviceready gives up after 100 unanswered requests.
                 for (deviceready = Deviceready();deviceready;deviceready = Deviceready()) ;
                 Thread.Sleep(20000);
                 //第二次测试
@@ -419,6 +429,7 @@ namespace G120XA_Onebuttontuning
                         MessageBox.Show("参数P1960写入失败");
                         return;
                     }
+                    isnofault = NoFault();
                     while (isnofault)
                     {
                         isnofault = NoFault();
@@ -454,7 +465,7 @@ namespace G120XA_Onebuttontuning
                     string initialize4 = "02120220628000000000000400000000000000";
                     result[21] = string.Join(" ", Regex.Matches(initialize4, "..").Cast<Match>().ToList());
                     sp1.Write(spWrite(result[21]), 0, 20);
-                        Compare(result, sendback);
+                        initial2 = Compare(result, sendback);
                     if (!initial2)
                     {
                         sp1.Close();
@@ -624,7 +635,7 @@ namespace G120XA_Onebuttontuning
                 string commissing1OK = "021202200A0000000100000400000000000000";
                 result[35] = string.Join(" ", Regex.Matches(commissing1OK, "..").Cast<Match>().ToList());
                 sp1.Write(spWrite(result[35]), 0, 20);
-                Compare(result, sendback);
+                commissing2OK = Compare(result, sendback);
                 if (!commissing2OK)
                 {
                     sp1.Close();
@@ -799,7 +810,7 @@ namespace G120XA_Onebuttontuning
                 string commissing_12 = "021202200A0000000000000400000000000000";
                 result[52] = string.Join(" ", Regex.Matches(commissing_12, "..").Cast<Match>().ToList());
                 sp1.Write(spWrite(result[52]), 0, 20);
-                Compare(result, sendback);
+                commissing_202 = Compare(result, sendback);
                 if (!commissing_202)
                 {
                     sp1.Close();
@@ -820,8 +831,8 @@ namespace G120XA_Onebuttontuning
                 string p844 = "021202334C0000082AFC010400000000000000";
                 result[54] = string.Join(" ", Regex.Matches(p844, "..").Cast<Match>().ToList());
                 sp1.Write(spWrite(result[54]), 0, 20);
-                Compare(result, sendback);
-                if (!P840_202)
+                bool P844_202 = Compare(result, sendback);
+                if (!P844_202)
                 {
                     sp1.Close();
                     MessageBox.Show("参数P844_202OK写入失败");
@@ -867,7 +878,7 @@ namespace G120XA_Onebuttontuning
                     MessageBox.Show("参数P1055_202OK写入失败");
                     return;
                 }
-                string p1056 = "021202341F0000082AFC080400000000000000";
+                string p1056 = "02120234200000082AFC080400000000000000";
                 result[59] = string.Join(" ", Regex.Matches(p1056, "..").Cast<Match>().ToList());
                 sp1.Write(spWrite(result[59]), 0, 20);
                 bool P1056_202 = Compare(result, sendback);
@@ -998,7 +1009,7 @@ namespace G120XA_Onebuttontuning
                 string commissing_13 = "021202200A0000000000000400000000000000";
                 result[72] = string.Join(" ", Regex.Matches(commissing_13, "..").Cast<Match>().ToList());
                 sp1.Write(spWrite(result[72]), 0, 20);
-                Compare(result, sendback);
+                commissing_204 = Compare(result, sendback);
                 if (!commissing_204)
                 {
                     sp1.Close();
@@ -1018,8 +1029,8 @@ namespace G120XA_Onebuttontuning
                 string p844 = "021202334C0000000100000400000000000000";
                 result[74] = string.Join(" ", Regex.Matches(p844, "..").Cast<Match>().ToList());
                 sp1.Write(spWrite(result[74]), 0, 20);
-                Compare(result, sendback);
-                if (!P840_204)
+                bool P844_204 = Compare(result, sendback);
+                if (!P844_204)
                 {
                     sp1.Close();
                     MessageBox.Show("参数P844_204OK写入失败");
@@ -1114,7 +1125,7 @@ namespace G120XA_Onebuttontuning
                 string commissing_13 = "021202200A0000000000000400000000000000";
                 result[84] = string.Join(" ", Regex.Matches(commissing_13, "..").Cast<Match>().ToList());
                 sp1.Write(spWrite(result[84]), 0, 20);
-                Compare(result, sendback);
+                commissing_205 = Compare(result, sendback);
                 if (!commissing_205)
                 {
                     sp1.Close();
@@ -1134,8 +1145,8 @@ namespace G120XA_Onebuttontuning
                 string p844 = "021202334C0000000100000400000000000000";
                 result[86] = string.Join(" ", Regex.Matches(p844, "..").Cast<Match>().ToList());
                 sp1.Write(spWrite(result[86]), 0, 20);
-                Compare(result, sendback);
-                if (!P840_205)
+                bool P844_205 = Compare(result, sendback);
+                if (!P844_205)
                 {
                     sp1.Close();
                     MessageBox.Show("参数P844_205OK写入失败");
@@ -1256,8 +1267,7 @@ namespace G120XA_Onebuttontuning
             sp1.Write(spWrite(result[101]), 0, 20);
             Thread.Sleep(2000);
                 // Clearing every slot keeps this run's frames out of Compare's scan in the next
-                // run, which restarts at slot 0. Paths that return earlier leave their frames in
-                // place.
+                // run, which restarts at slot 0 and clears the slots again itself.
                 for (int i = 0; i <= 199; i++)
                 {
                     result[i] = null;
@@ -1321,9 +1331,10 @@ namespace G120XA_Onebuttontuning
             // sheet must be named sheet1.
             string strConn = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=Excel 12.0";
             DataSet firstSheet = null;
+            OleDbConnection conn = null;
             try
             {
-                OleDbConnection conn = new OleDbConnection(strConn);
+                conn = new OleDbConnection(strConn);
                 conn.Open();
                 OleDbDataAdapter adapter = new OleDbDataAdapter("select * from [sheet1$]", conn);
                 firstSheet = new DataSet();
@@ -1335,8 +1346,12 @@ namespace G120XA_Onebuttontuning
                 MessageBox.Show("数据绑定 Excel 失败！失败原因：" + ex.Message, "提示信息",
              MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }
+            finally
+            {
+                if (conn != null) conn.Close();
+            }
 
-            return firstSheet.Tables["sheet1"];
+            return firstSheet != null ? firstSheet.Tables["sheet1"] : null;
 
         }
 
@@ -1437,6 +1452,10 @@ namespace G120XA_Onebuttontuning
 
 
                     count1++;
+                    // A reply that does not match may be a stale one, left by a frame the drive
+                    // answered twice; whatever else is waiting goes too before the frame is sent
+                    // again, so the next read gets the answer to this send.
+                    if (!isOk) sp1.DiscardInBuffer();
                     // After 100 attempts on the same slot it returns false without moving the
                     // cursor. Each attempt costs the 100 ms pause plus up to 3 s of read timeout,
                     // so an unresponsive drive can hold this for about 310 s.
@@ -1461,7 +1480,7 @@ namespace G120XA_Onebuttontuning
     
         /// <summary>
         /// Returns true while the status digit at char 25 is F, 6, E, 7 or 3. The request is
-        /// repeated until a reply passes the same two checks as in Compare.
+        /// repeated until a reply passes the same two checks as in Compare, at most 100 times.
         /// </summary>
         private bool Deviceready() 
         {
@@ -1472,7 +1491,7 @@ namespace G120XA_Onebuttontuning
             bool isOk = false;
             byte[] BufRec=new byte[18];
             string receive=null;
-            while (!isOk)
+            while (!isOk && count1 < 100)
             {
                 string pre = "02120213830000000000000400000000000000";
                 string cmd = string.Join(" ", Regex.Matches(pre, "..").Cast<Match>().ToList());
@@ -1673,7 +1692,8 @@ namespace G120XA_Onebuttontuning
                 {
                     try
                     {
-                        sp1.Read(BufSeq, 0, 2);
+                        // Read returns what has arrived, so it is called until both bytes are in.
+                        for (int got = 0; got < 2; got += sp1.Read(BufSeq, got, 2 - got)) ;
                     }
                     catch
                     {
@@ -1688,7 +1708,7 @@ namespace G120XA_Onebuttontuning
                 byte[] bufData = new byte[length];
                 try
                 {
-                    sp1.Read(bufData, 0, length);
+                    for (int got = 0; got < length; got += sp1.Read(bufData, got, length - got)) ;
                 }
                 catch
                 {

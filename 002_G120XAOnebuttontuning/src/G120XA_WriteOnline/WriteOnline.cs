@@ -337,13 +337,14 @@ namespace G120XA_WriteOnline
     public System.Data.DataTable ReadSheet1ofExcel(string filePath)
     {
       DataSet myDataSet = null;
+      OleDbConnection myoleConnection = null;
       //声明数据集
       //连接字符串
       try
       {
         // Needs the ACE OLEDB 12.0 provider installed; the workbook path comes from the path
         // field.
-        OleDbConnection myoleConnection = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=Excel 12.0");
+        myoleConnection = new System.Data.OleDb.OleDbConnection("Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=Excel 12.0");
         //打开数据连接
         myoleConnection.Open();
         //定义接数据集的适配器
@@ -359,7 +360,11 @@ namespace G120XA_WriteOnline
         //如果失败则弹出失败提示框
         MessageBox.Show("数据绑定 Excel 失败！失败原因：" + e.Message, "提示信息", MessageBoxButtons.OK, MessageBoxIcon.Information);
       }
-      return myDataSet.Tables["sheet1"];
+      finally
+      {
+        if (myoleConnection != null) myoleConnection.Close();
+      }
+      return myDataSet != null ? myDataSet.Tables["sheet1"] : null;
     }
 
     /// <summary>
@@ -443,6 +448,9 @@ namespace G120XA_WriteOnline
           }
           exit = (parameterOK & statusOK);
           counter++;
+          // A reply that does not match may be a stale one; whatever else is waiting goes too
+          // before the frame is sent again.
+          if (!exit) sp1.DiscardInBuffer();
 
           if (counter >= 100)
           {
@@ -473,7 +481,9 @@ namespace G120XA_WriteOnline
       byte[] rectemp = new byte[18];
       string send = null;
 
-      while (exit == false)
+      // At most 100 requests, so that a drive that never answers as expected cannot hold the
+      // window; the check after the loop then reports it.
+      while (exit == false && counter < 100)
       {
         //读状态字的指令；未经过保存
         string readstate = "02120213830000000000000400000000000000";
@@ -531,7 +541,7 @@ namespace G120XA_WriteOnline
         string errornum = "123";
         string binary = null;
 
-        while (exit == false)
+        while (exit == false && counter < 100)
         {
           string readfault = "021202108B8000000000000400000000000000";
           string result = string.Join(" ", Regex.Matches(readfault, "..").Cast<Match>().ToList());
@@ -593,7 +603,7 @@ namespace G120XA_WriteOnline
       string optimize = null;
       {
         //读取下一个执行码状态的指令
-        while (exit == false)
+        while (exit == false && counter < 100)
         {
           string readstate = "02120217858000000000000400000000000000";
           string result = string.Join(" ", Regex.Matches(readstate, "..").Cast<Match>().ToList());
@@ -669,14 +679,14 @@ namespace G120XA_WriteOnline
         sp1.WriteTimeout = 3000;
         sp1.ReadTimeout = 3000;
       }
-      if (ParametercomboBox2.Text == "")
-      {
-        ParametercomboBox2.SelectedIndexChanged += new EventHandler(combobox_SelectedIndexChanged);
-        // Both handlers are subscribed only while no parameter is selected. Handlers run in
-        // subscription order, so pressing the change button runs button3_Click first and then
-        // reads the parameter back into label1.
-        changeButton.Click += new EventHandler(combobox_SelectedIndexChanged);
-      }
+      // Each handler is taken off before it is added, so each click leaves it subscribed exactly
+      // once, whether or not a parameter is already selected. Handlers run in subscription order,
+      // so pressing the change button runs button3_Click first and then reads the parameter back
+      // into label1.
+      ParametercomboBox2.SelectedIndexChanged -= new EventHandler(combobox_SelectedIndexChanged);
+      ParametercomboBox2.SelectedIndexChanged += new EventHandler(combobox_SelectedIndexChanged);
+      changeButton.Click -= new EventHandler(combobox_SelectedIndexChanged);
+      changeButton.Click += new EventHandler(combobox_SelectedIndexChanged);
       if (!isOpened)
       {
         try
@@ -706,8 +716,8 @@ namespace G120XA_WriteOnline
         {
           MessageBox.Show("串口关闭失败！");
           // After a failed close the button is disabled, so the port cannot be toggled again in
-          // this session.
-          sp1.Close();
+          // this session. The second try may fail the same way; the box above has said so.
+          try { sp1.Close(); } catch { }
           button2.Enabled = false;
         }
       }
@@ -750,11 +760,13 @@ namespace G120XA_WriteOnline
       byte[] rcvBuffer2 = new byte[2];
       try
       {
-        sp1.Read(rcvBuffer2, 0, 2);//读取数据的时候默认规定了时间3s
+        // Read returns what has arrived, so it is called until both bytes are in.
+        for (int got = 0; got < 2; got += sp1.Read(rcvBuffer2, got, 2 - got)) ;//读取数据的时候默认规定了时间3s
       }
       catch
       {
-        // Cancel ends the whole process; OK carries on with the buffer as it stands.
+        // Cancel ends the whole process; OK carries on with the buffer as it stands, which
+        // below means waiting for the reply again when no length came.
         if (MessageBox.Show("检查数据线连接以及串口配置", "提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != System.Windows.Forms.DialogResult.OK)
         {
           Environment.Exit(0);
@@ -764,11 +776,12 @@ namespace G120XA_WriteOnline
       // This is simply the byte's value (0..255); 0x12 gives 18 data bytes after the two header
       // bytes, 20 in all.
       int lenb = Convert.ToInt32((rcvBuffer2[1]).ToString("X2"), 16);
+      if (lenb == 0) return spRead(receive);
 
       byte[] rcvBufferB = new byte[lenb];
       try
       {
-        sp1.Read(rcvBufferB, 0, lenb);
+        for (int got = 0; got < lenb; got += sp1.Read(rcvBufferB, got, lenb - got)) ;
       }
       catch
       {
@@ -841,6 +854,7 @@ namespace G120XA_WriteOnline
           }
           exit1 = (parameterOK & statusOK);
           counter++;
+          if (!exit1) sp1.DiscardInBuffer();
 
           // After 100 attempts without a matching reply the method gives up and returns false.
           if (counter >= 100)
@@ -897,6 +911,7 @@ namespace G120XA_WriteOnline
           }
           exit1 = (parameterOK & statusOK);
           counter++;
+          if (!exit1) sp1.DiscardInBuffer();
 
           if (counter >= 100)
           {
