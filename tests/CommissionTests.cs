@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Windows.Forms;
 using G120XAPN_Commission;
@@ -14,10 +15,11 @@ namespace Tests
         const string ParameterList = @"C:\Siemens Drive\G120XA parameter list-202008_V1.03Cn.xlsx";
         const string Output = @"C:\Siemens Drive\OutputExcel.xlsx";
 
-        static Dialogs Press(WorkDir dir, string button, string deviceList = "G120XA_Device_List.xlsm")
+        static Dialogs Press(WorkDir dir, string button, string deviceList = "G120XA_Device_List.xlsm", Action edit = null)
         {
             dir.Place(deviceList, DeviceList);
             dir.Place(DriveRig.ParameterList, ParameterList);
+            if (edit != null) edit();
             using (var dialogs = new Dialogs())
             using (var window = new test_window())
             {
@@ -46,6 +48,46 @@ namespace Tests
         }
 
         [Fact]
+        public void CommissionsWithABlankControlMode()
+        {
+            using (var drive = new DriveRig("g120xa.seed", true))
+            {
+                Dialogs dialogs = Press(drive, "button1", edit: () => drive.SetCell(DeviceList, 8, 1, null));
+                Assert.Equal("一键调试完成", dialogs.Last);
+                Assert.Null(drive.Held("P1300[0]"));
+                Assert.Null(drive.Held("P1910[0]"));
+                Assert.Equal("1500", drive.Held("P1082[0]"));
+            }
+        }
+
+        [Fact]
+        public void StopsWithoutTheParameterList()
+        {
+            using (var drive = new DriveRig("g120xa.seed", true))
+            {
+                Dialogs dialogs = Press(drive, "button1", edit: () => File.Delete(ParameterList));
+                Assert.StartsWith("数据绑定 Excel 失败！失败原因：", dialogs.Last);
+                Assert.Null(drive.Held("P971[0]"));
+                Assert.Equal("读取参数列表失败，请检查参数列表Excel是否处于关闭状态", Press(drive, "button2", edit: () => File.Delete(ParameterList)).Last);
+                Assert.False(File.Exists(Output));
+            }
+        }
+
+        [Fact]
+        public void ReadsADeviceListWithABlankHeader()
+        {
+            using (var dir = new WorkDir())
+            using (var window = new test_window())
+            {
+                dir.Place("G120XA_Device_List.xlsm", DeviceList);
+                dir.SetCell(DeviceList, 0, 1, "");
+                System.Data.DataTable table = window.ReadExcelFile(DeviceList);
+                Assert.Equal(14, table.Rows.Count);
+                Assert.Equal("P304", table.Rows[1][0]);
+            }
+        }
+
+        [Fact]
         public void ResetsAFailedIdentification()
         {
             using (var drive = new DriveRig("g120xa.seed", true, "r47 I16 1"))
@@ -62,9 +104,10 @@ namespace Tests
         [Fact]
         public void UploadsTheParametersToExcel()
         {
-            using (var drive = new DriveRig("g120xa.seed", true, "p1082 Float 1234.5", "r899 U16 0x31", "p840 U32 0x02D2FC03"))
+            using (var drive = new DriveRig("g120xa.seed", true, "p1082 Float 1234.5", "r899 U16 0x31", "p840 U32 0x02D2FC03", "p8 I32 -5"))
             {
-                Press(drive, "button2");
+                // p8 listed as a writable I32, below p6 (0).
+                Press(drive, "button2", edit: () => drive.SetCell(ParameterList, 5, 2, "I32"));
                 ISheet sheet;
                 using (var file = File.OpenRead(Output)) sheet = new XSSFWorkbook(file).GetSheetAt(0);
                 string Cell(string number, int column)
@@ -77,6 +120,7 @@ namespace Tests
                 Assert.Equal("1234.500", Cell("p1082", 2));
                 Assert.Equal("49", Cell("r899", 2));
                 Assert.Equal("722.3", Cell("p840", 2));
+                Assert.Equal("-5", Cell("p8", 2));
             }
         }
 

@@ -34,6 +34,16 @@ namespace Tests
             File.Copy(Path.Combine(OutDir, file), Path.Combine(Dir, name), true);
         }
 
+        /// <summary>Sets a cell of the first sheet of a workbook in the working directory: text, or blank for null.</summary>
+        public void SetCell(string name, int row, int column, string text)
+        {
+            NPOI.SS.UserModel.IWorkbook book;
+            using (var file = File.OpenRead(Path.Combine(Dir, name))) book = NPOI.SS.UserModel.WorkbookFactory.Create(file);
+            var cell = book.GetSheetAt(0).GetRow(row).GetCell(column, NPOI.SS.UserModel.MissingCellPolicy.CREATE_NULL_AS_BLANK);
+            if (text == null) cell.SetBlank(); else cell.SetCellValue(text);
+            using (var file = File.Create(Path.Combine(Dir, name))) book.Write(file);
+        }
+
         public virtual void Dispose()
         {
             Environment.CurrentDirectory = workingDirectory;

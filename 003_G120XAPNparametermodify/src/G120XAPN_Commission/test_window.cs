@@ -74,7 +74,9 @@ namespace G120XAPN_Commission
                         }
                     }
 
-                    NPOI.SS.UserModel.ICell currentCell = currentRow != null ? currentRow.GetCell(columnIndex) : null;
+                    // A header cell without text gives the column another name, which no header
+                    // matches; that column stays empty.
+                    NPOI.SS.UserModel.ICell currentCell = currentRow != null && columnIndex >= 0 ? currentRow.GetCell(columnIndex) : null;
 
                     // 将单元格的值转换为字符串，处理空值情况
                     dataRow[column] = currentCell != null ? currentCell.ToString() : null;

@@ -89,7 +89,9 @@ namespace G120XAPN_Onebuttontuning
             ControlMode = dt.Rows[7][1].ToString();  //控制方式
 
             Thread.Sleep(3000);
-            WriteInverterSingleParameterbyS7("1300", "I16", 0, ControlMode, 2); // P1300
+            // A blank control mode is not written; Identification reports it.
+            if (ControlMode != "")
+                WriteInverterSingleParameterbyS7("1300", "I16", 0, ControlMode, 2); // P1300
             WriteInverterSingleParameterbyS7("3900", "I16", 0, "3", 2);
 
             string P10value12 = p10value();
@@ -123,8 +125,11 @@ namespace G120XAPN_Onebuttontuning
             else
             {                    
                 // The macro is written before the RAM-to-ROM copy so that the macro values are
-                // saved too.
+                // saved too. Without the parameter list the run stops there, after the message
+                // of ReadAnySheetofExcel.
                 WriteMacroData();
+                if (dt1 == null)
+                { return; }
                 CopyRamToROM();
                 MessageBox.Show("一键调试完成");
             }
@@ -134,6 +139,8 @@ namespace G120XAPN_Onebuttontuning
         public void WriteMacroData()
         {
             dt1 = ReadAnySheetofExcel("C:\\Siemens Drive\\G120XA parameter list-202008_V1.03Cn.xlsx", "sheet1");
+            if (dt1 == null)
+            { return; }
 
             int i = 8; //行
             List<string> macro_parameter = new List<string>(); //定义需要写入的宏文件参数
@@ -314,7 +321,7 @@ namespace G120XAPN_Onebuttontuning
                             break;
                         }
                     }
-                    NPOI.SS.UserModel.ICell cell = dataRow.GetCell(columnIndex);
+                    NPOI.SS.UserModel.ICell cell = dataRow != null ? dataRow.GetCell(columnIndex) : null;
                     newRow[column] = cell != null ? cell.ToString() : null;
                 }
                 dt.Rows.Add(newRow);
@@ -453,13 +460,14 @@ namespace G120XAPN_Onebuttontuning
         public static DataTable ReadAnySheetofExcel(string filePath, string sheetName)
         {
             DataSet ds = null;
+            System.Data.OleDb.OleDbConnection conn = null;
             try
             {
                 string connstring = null;
                 // Needs the ACE OLE DB provider on the machine. Any failure shows a message and
                 // returns null.
                 connstring = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=Excel 12.0";
-                System.Data.OleDb.OleDbConnection conn = new System.Data.OleDb.OleDbConnection(connstring);
+                conn = new System.Data.OleDb.OleDbConnection(connstring);
                 conn.Open();
 
                 // OLE DB addresses a worksheet as "name$" in brackets.
@@ -476,6 +484,10 @@ namespace G120XAPN_Onebuttontuning
             {
                 System.Windows.Forms.MessageBox.Show("数据绑定 Excel 失败！失败原因：" + ex.Message, "提示信息",
                              System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+            }
+            finally
+            {
+                if (conn != null) conn.Close();
             }
 
             return ds != null ? ds.Tables[sheetName] : null;

@@ -149,6 +149,10 @@ namespace G120XAPN_parameter_modify
                             strArray = ReadInverterSingleParameterwithIndexbyS7(paraNum, "I16", int.Parse(paraIndex), 2);
                             dataGridView1.Rows[Paralist_Row].Cells[0].Style.BackColor = Color.GreenYellow;
                             break;
+                        case "I32":
+                            strArray = ReadInverterSingleParameterwithIndexbyS7(paraNum, "I32", int.Parse(paraIndex), 2);
+                            dataGridView1.Rows[Paralist_Row].Cells[0].Style.BackColor = Color.GreenYellow;
+                            break;
                         case "Float":
                             strArray = ReadInverterSingleParameterwithIndexbyS7(paraNum, "Float", int.Parse(paraIndex), 2);
                             dataGridView1.Rows[Paralist_Row].Cells[0].Style.BackColor = Color.GreenYellow;
@@ -236,8 +240,9 @@ namespace G120XAPN_parameter_modify
                     dataGridView1.Rows[i].Cells[3].Style.BackColor = Color.LightGray;
                     if (data_type == "U8") data_type = "U16";
                     strArray = ReadInverterSingleParameterwithIndexbyS7(paraNum, data_type, int.Parse(paraIndex), 2);
-                    // Float readings are rounded to three decimals for display.
-                    if (data_type == "Float") { strArray[0] = float.Parse(strArray[0]).ToString("f3"); }
+                    // Float readings are rounded to three decimals for display. A failed read
+                    // leaves null, which clears the cell.
+                    if (data_type == "Float" && strArray[0] != null) { strArray[0] = float.Parse(strArray[0]).ToString("f3"); }
                 }
                 else
                 {
@@ -261,9 +266,13 @@ namespace G120XAPN_parameter_modify
                             strArray = ReadInverterSingleParameterwithIndexbyS7(paraNum, "I16", int.Parse(paraIndex), 2);
                             dataGridView1.Rows[i].Cells[0].Style.BackColor = Color.GreenYellow;
                             break;
+                        case "I32":
+                            strArray = ReadInverterSingleParameterwithIndexbyS7(paraNum, "I32", int.Parse(paraIndex), 2);
+                            dataGridView1.Rows[i].Cells[0].Style.BackColor = Color.GreenYellow;
+                            break;
                         case "Float":
                             strArray = ReadInverterSingleParameterwithIndexbyS7(paraNum, "Float", int.Parse(paraIndex), 2);
-                            strArray[0] = float.Parse(strArray[0]).ToString("f3");
+                            if (strArray[0] != null) strArray[0] = float.Parse(strArray[0]).ToString("f3");
                             dataGridView1.Rows[i].Cells[0].Style.BackColor = Color.GreenYellow;
                             break;
                         case "BICO":
@@ -285,10 +294,10 @@ namespace G120XAPN_parameter_modify
         {
             int Result;
             // Entries that are not filled, or whose read failed, stay null. Callers use only
-            // element 0.
-            string[] strArry = new string[16];
+            // element 0. There is an entry for each index up to parameterIndex, at least 16.
+            string[] strArry = new string[Math.Max(16, parameterIndex + 1)];
 
-            byte[][] tagData = new byte[16][];
+            byte[][] tagData = new byte[Math.Max(16, parameterIndex + 1)][];
             byte[] tag = new byte[4];
             int parameterNumber;
             S7MultiVar multiVars = new S7MultiVar(G120XA);
@@ -610,6 +619,13 @@ namespace G120XAPN_parameter_modify
             string currentdir = System.Environment.CurrentDirectory;
             DirectoryInfo workdir = Directory.GetParent(currentdir);
             dt = ReadExcelByNPOI(@"C:\Siemens Drive\G120XA parameter list-202008_V1.03Cn.xlsx", true);
+            // The list could not be read; ReadExcelByNPOI has logged why.
+            if (dt == null)
+            {
+                MessageBox.Show("读取参数列表失败，请检查参数列表Excel是否处于关闭状态");
+                this.Close();
+                return;
+            }
 
 
             // The list must hold at least 1461 data rows, each with a numeric parameter number
@@ -636,8 +652,9 @@ namespace G120XAPN_parameter_modify
             while (!loop_flag)
             {
 
-                // Compares entries 0 through 1459 only, and leaves the found index in para_RowNum
-                // for the caller. int.Parse above throws on an empty or non-numeric argument.
+                // Compares entries 0 through 1460, the ones Form1_Load fills, and leaves the found
+                // index in para_RowNum for the caller. int.Parse above throws on an empty or
+                // non-numeric argument.
                 if (para_num[i] == para_input)
                 {
                     para_RowNum = i;
@@ -649,7 +666,7 @@ namespace G120XAPN_parameter_modify
                     i++;
                 }
 
-                if (i == 1460)
+                if (i == 1461)
                 {
                     loop_flag = true;
                 }
@@ -705,7 +722,7 @@ namespace G120XAPN_parameter_modify
                 if (data_type == "U8" || data_type == "U16")
                 {
                     data_type = "U16";
-                    if (int.Parse(Parameter_Value) < 0 || int.Parse(Parameter_Value) > 65535)
+                    if (long.Parse(Parameter_Value) < 0 || long.Parse(Parameter_Value) > 65535)
                     {
                         MessageBox.Show("无效参数值");
                         return;
@@ -713,7 +730,7 @@ namespace G120XAPN_parameter_modify
                 }
                 if (data_type == "I16")
                 {
-                    if (int.Parse(Parameter_Value) < -32768 || int.Parse(Parameter_Value) > 32767)
+                    if (long.Parse(Parameter_Value) < -32768 || long.Parse(Parameter_Value) > 32767)
                     {
                         MessageBox.Show("无效参数值");
                         return;
@@ -721,7 +738,8 @@ namespace G120XAPN_parameter_modify
                 }
                 if (data_type == "U32")
                 {
-                    if (int.Parse(Parameter_Value) < 0)
+                    // Parsed as long: U32 values reach 4294967295.
+                    if (long.Parse(Parameter_Value) < 0 || long.Parse(Parameter_Value) > 4294967295)
                     {
                         MessageBox.Show("无效参数值");
                         return;
@@ -732,6 +750,14 @@ namespace G120XAPN_parameter_modify
                     // Any other text is encoded with drive object 63, which makes it at least
                     // 64512. An encoded value can therefore never equal "0" or "1" in the checks
                     // below.
+                    // The index after the dot has 10 bits in the BICO word, so it must not exceed
+                    // 1023.
+                    string bicoIndex = Parameter_Value.Contains(".") ? Parameter_Value.Substring(Parameter_Value.IndexOf('.') + 1) : "";
+                    if (bicoIndex != "" && (!int.TryParse(bicoIndex, out int bicoIndexNo) || bicoIndexNo > 1023))
+                    {
+                        MessageBox.Show("无效参数值");
+                        return;
+                    }
                     if (Parameter_Value != "0" && Parameter_Value != "1")
                     {
                         Parameter_Value = parameterValueBICO_toString(Parameter_Value);
@@ -1002,6 +1028,8 @@ namespace G120XAPN_parameter_modify
             // DataGridViewTextBoxEditingControl.
             CellEdit = (DataGridViewTextBoxEditingControl)e.Control;
             CellEdit.SelectAll();
+            // The grid reuses its editing control, so the handler is taken off before it is added.
+            CellEdit.KeyPress -= new KeyPressEventHandler(Cells_KeyPress);
             CellEdit.KeyPress += new KeyPressEventHandler(Cells_KeyPress);
 
         }

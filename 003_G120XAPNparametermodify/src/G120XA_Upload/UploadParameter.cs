@@ -43,6 +43,12 @@ namespace G120XA_Upload
             string filename_t;
             filename_t= @"C:\Siemens Drive\G120XA parameter list-202008_V1.03Cn.xlsx";
             DataTable data_t = ReadExcelByNPOI(filename_t, true);
+            // The list could not be read; ReadExcelByNPOI has logged why.
+            if (data_t == null)
+            {
+                System.Windows.Forms.MessageBox.Show("读取参数列表失败，请检查参数列表Excel是否处于关闭状态");
+                return;
+            }
             // The three columns are left unnamed, so they take the DataTable default names, which
             // become the header row of the output.
             dt_t.Columns.Add();
@@ -96,6 +102,9 @@ namespace G120XA_Upload
                             break;
                         case "I16":
                             para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "I16", 0, 2);
+                            break;
+                        case "I32":
+                            para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "I32", 0, 2);
                             break;
                         case "Float":
                             para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "Float", 0, 2);
