@@ -50,6 +50,33 @@ namespace Tests
         }
 
         [Fact]
+        public void EndsOnAPortThatDoesNotOpenADriveThatDoesNotAnswerOrNoList()
+        {
+            using (var dialogs = new Dialogs())
+            {
+                new V20_Upload_cn().Upload_cn("/nonexistent/port");
+                Assert.Equal(new[] { "串口打开失败！", "请先打开串口！" }, dialogs.Texts);
+            }
+            using (var drive = new DriveRig("v20.seed"))
+            using (var dialogs = new Dialogs())
+            {
+                drive.Pause(true);
+                new V20_Upload_cn().Upload_cn(drive.HostPort);
+                Assert.Equal(new[] { "通讯建立失败，请检查数据电缆以及串口设置" }, dialogs.Texts);
+            }
+            using (var drive = new DriveRig("v20.seed"))
+            using (var dialogs = new Dialogs())
+            {
+                // The backup is there, the list in the folder above is not.
+                Environment.CurrentDirectory = Directory.CreateDirectory(Path.Combine(drive.Dir, "run")).FullName;
+                drive.Place("V20 parameter backup.xlsx", Path.Combine("run", Backup));
+                new V20_Upload_cn().Upload_cn(drive.HostPort);
+                Assert.StartsWith("数据绑定 Excel 失败！失败原因：", dialogs.Last);
+                Assert.Equal("6", drive.Held("P2010[0]"));
+            }
+        }
+
+        [Fact]
         public void BuildsAndReadsTelegrams()
         {
             Assert.Equal("020C00100A000000000400000010", new V20_Upload_cn().GetBCCXorCode("020C00100A0000000004000000"));
@@ -66,6 +93,11 @@ namespace Tests
             part.resp = "020C00700B000000000400000000";
             Assert.Equal(4, p10.resolve_resp(part, ref ignored));
             part.resp = "020C0010";
+            Assert.Equal(-1, p10.resolve_resp(part, ref ignored));
+            part.resp = null;
+            Assert.Equal(-1, p10.resolve_resp(part, ref ignored));
+            // Error 05 (not the 00, 03 or 04 that end a parameter) is an upload error, no value.
+            part.resp = "020C00700A000000050400000000";
             Assert.Equal(-1, p10.resolve_resp(part, ref ignored));
         }
     }

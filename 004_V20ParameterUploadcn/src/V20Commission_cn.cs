@@ -37,11 +37,12 @@ namespace V20_Parameter_Upload_cn
             sp1.RtsEnable = true;
             sp1.WriteTimeout = 3000;
             sp1.ReadTimeout = 3000;
-            // The drive is switched to 38400 while the port still runs at 9600. After that the
-            // port itself is reopened at 38400 so both ends match.
-            BaudRate(38400);
             try
             {
+                // The drive is switched to 38400 while the port still runs at 9600. After that
+                // the port itself is reopened at 38400 so both ends match. A port that does not
+                // open already fails in BaudRate.
+                BaudRate(38400);
                 sp1.Close();
                 sp1.BaudRate = 38400;
                 sp1.Open();
@@ -94,6 +95,14 @@ namespace V20_Parameter_Upload_cn
 
             //读取参数表。
             DataTable dt = ReadSheet1ofExcel(path);
+            // The list could not be read: the drive goes back to 9600 as at the end.
+            if (dt == null)
+            {
+                BaudRate(9600);
+                Thread.Sleep(200);
+                sp1.Close();
+                return;
+            }
 
             string fullname = @"C:\Siemens Drive\V20 parameter backup.xlsx";
 
@@ -176,7 +185,7 @@ namespace V20_Parameter_Upload_cn
                         cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].para_numberWithStep = cmdObject.para_number + "[" + i.ToString() + "]";
                         i = 255;
                     }
-                    else
+                    else if (ret == 0)
                     {
                         cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].resp_append = a;
                         cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].param_value = a;
@@ -200,8 +209,12 @@ namespace V20_Parameter_Upload_cn
             {
 
                 // Two partitions per step. The final pair belongs to the step that ended the loop,
-                // so it is not written. Odd slots 2a + 1 hold the kept reply.
-                for(int a=0; a < para[c].cmd_parts.Count / 2 - 1; a++)
+                // so it is not written, unless it holds that step's upload error (-1, or 4 after
+                // the retry). Odd slots 2a + 1 hold the kept reply.
+                int rows = para[c].cmd_parts.Count / 2 - 1;
+                int last_ret = para[c].cmd_parts[para[c].cmd_parts.Count - 1].ret;
+                if (last_ret == -1 || last_ret == 4) rows++;
+                for(int a=0; a < rows; a++)
                 {
 
                     xSheet2.Cells[i1 + a + 2, 1] = para[c].cmd_parts[2 * a + 1].para_numberWithStep;
@@ -213,7 +226,7 @@ namespace V20_Parameter_Upload_cn
 
                 }
                 //要加上步数
-                i1 = i1 + Convert.ToUInt32(para[c].cmd_parts.Count / 2-1);
+                i1 = i1 + Convert.ToUInt32(rows);
             }
 
             xBook.Save();
@@ -323,10 +336,11 @@ namespace V20_Parameter_Upload_cn
         public DataTable ReadSheet1ofExcel(string filePath)
         {
             DataSet ds = null;
+            OleDbConnection Conn = null;
             try
             {
 
-                OleDbConnection Conn = new OleDbConnection(@"Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=Excel 12.0");
+                Conn = new OleDbConnection(@"Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=Excel 12.0");
                 Conn.Open();
 
                 OleDbDataAdapter odda = new OleDbDataAdapter(@"select * from [sheet1$]", Conn);
@@ -340,9 +354,13 @@ namespace V20_Parameter_Upload_cn
             {
                 MessageBox.Show("数据绑定 Excel 失败！失败原因：" + ex.Message, "提示信息", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
+            finally
+            {
+                if (Conn != null) Conn.Close();
+            }
 
-            // If reading the list failed, ds is still null and this line throws.
-            return ds.Tables["sheet1"];
+            // If reading the list failed, ds is still null and the caller gets null.
+            return ds != null ? ds.Tables["sheet1"] : null;
 
 
         }
@@ -436,13 +454,17 @@ namespace V20_Parameter_Upload_cn
         }
 
         /// <summary>
-        /// After a 50 ms wait, this reads whatever bytes are already buffered. If nothing has
-        /// arrived, buff has length 0 and buff[0] throws instead of returning null.
+        /// After a 50 ms wait, this reads whatever bytes are already buffered. Fewer than the two
+        /// header bytes give null.
         /// </summary>
         public String ussReceive()
         {
             // 延时
             System.Threading.Thread.Sleep(50);
+            if (sp1.BytesToRead < 2)
+            {
+                return null;
+            }
             // 设置当串口读取到的字节数到达sp1.BytesToRead时触发事件。
 
             sp1.ReceivedBytesThreshold = sp1.BytesToRead; //本次接收数据的长度 
@@ -871,9 +893,9 @@ namespace V20_Parameter_Upload_cn
 
 
             // The shortest usable reply is 14 hex characters of header, parameter, index and step,
-            // plus as many value characters as the request appended. Anything shorter is reported
-            // as -1, a length error.
-            if (part.resp.Length < 14 + part.append.Length)
+            // plus as many value characters as the request appended. Anything shorter, or no
+            // reply at all, is reported as -1, a length error.
+            if (part.resp == null || part.resp.Length < 14 + part.append.Length)
                 return -1; // 长度不足
             string tag = part.resp.Substring(0, 2);
             string len = part.resp.Substring(2, 2);
@@ -900,8 +922,8 @@ namespace V20_Parameter_Upload_cn
 
 
                     // Error code 00 gives state 1, 03 gives state 2 and 04 gives state 3. Any
-                    // other code leaves state at 0. The caller stops stepping through indices on
-                    // 1, 2 and 3.
+                    // other code gives -1, an upload error, like a reply that is too short. The
+                    // caller stops stepping through indices on each of them.
                     if (resp_val == "00")
                     {
                         resp_val = "该变频器没有这个参数";
@@ -923,6 +945,10 @@ namespace V20_Parameter_Upload_cn
                         state = 3;
 
 
+                    }
+                    else
+                    {
+                        state = -1;
                     }
 
 
