@@ -92,11 +92,13 @@ namespace Sharp7
             return "CLI : Unknown error 0x" + code.ToString("X");
         }
 
-        void Disconnect()
+        /// <summary>Closes the connection, if there is one; 0.</summary>
+        public int Disconnect()
         {
             if (tcp != null) tcp.Close();
             tcp = null;
             stream = null;
+            return 0;
         }
 
         void Send(byte[] cotp)

@@ -39,55 +39,60 @@ namespace G120XAPN_Commission
 
             // 使用XSSFWorkbook构造函数，并传递OPCPackage对象
             NPOI.XSSF.UserModel.XSSFWorkbook workbook = new NPOI.XSSF.UserModel.XSSFWorkbook(package);
-            NPOI.SS.UserModel.ISheet sheet = workbook.GetSheetAt(0); // 获取第一个工作表
-
-            // 添加列名到DataTable
-            NPOI.SS.UserModel.IRow headerRow = sheet.GetRow(0);
-            foreach (NPOI.SS.UserModel.ICell headerCell in headerRow)
+            try
             {
-                string columnName = headerCell.StringCellValue;
-                // A repeated header text makes Columns.Add throw, so each header cell in the first
-                // row must hold distinct text.
-                dataTable.Columns.Add(columnName);
-            }
+                NPOI.SS.UserModel.ISheet sheet = workbook.GetSheetAt(0); // 获取第一个工作表
 
-            // 添加每行数据到DataTable
-            for (int i = 1; i <= sheet.LastRowNum; i++)
-            {
-                // GetRow returns null for a row that holds no cells. Such a row still adds an
-                // all-null DataRow, so table row i-1 always matches sheet row i.
-                NPOI.SS.UserModel.IRow currentRow = sheet.GetRow(i);
-                System.Data.DataRow dataRow = dataTable.NewRow();
-
-                foreach (System.Data.DataColumn column in dataTable.Columns)
+                // 添加列名到DataTable
+                NPOI.SS.UserModel.IRow headerRow = sheet.GetRow(0);
+                foreach (NPOI.SS.UserModel.ICell headerCell in headerRow)
                 {
-                    // Each column is matched to the first header cell whose text equals its name,
-                    // so the cell index is recomputed for every row.
-                    int columnIndex = -1;
-                    for (int j = 0; j < headerRow.LastCellNum; j++)
-                    {
-                        NPOI.SS.UserModel.ICell headerCell = headerRow.GetCell(j);
-                        if (headerCell != null && headerCell.StringCellValue == column.ColumnName)
-                        {
-                            columnIndex = j;
-                            break;
-                        }
-                    }
-
-                    // A header cell without text gives the column another name, which no header
-                    // matches; that column stays empty.
-                    NPOI.SS.UserModel.ICell currentCell = currentRow != null && columnIndex >= 0 ? currentRow.GetCell(columnIndex) : null;
-
-                    // 将单元格的值转换为字符串，处理空值情况
-                    dataRow[column] = currentCell != null ? currentCell.ToString() : null;
+                    string columnName = headerCell.StringCellValue;
+                    // A repeated header text makes Columns.Add throw, so each header cell in the first
+                    // row must hold distinct text.
+                    dataTable.Columns.Add(columnName);
                 }
 
-                dataTable.Rows.Add(dataRow);
-            }
+                // 添加每行数据到DataTable
+                for (int i = 1; i <= sheet.LastRowNum; i++)
+                {
+                    // GetRow returns null for a row that holds no cells. Such a row still adds an
+                    // all-null DataRow, so table row i-1 always matches sheet row i.
+                    NPOI.SS.UserModel.IRow currentRow = sheet.GetRow(i);
+                    System.Data.DataRow dataRow = dataTable.NewRow();
 
-            // The table holds only copied strings, so it stays usable after the workbook is
-            // closed.
-            workbook.Close();
+                    foreach (System.Data.DataColumn column in dataTable.Columns)
+                    {
+                        // Each column is matched to the first header cell whose text equals its name,
+                        // so the cell index is recomputed for every row.
+                        int columnIndex = -1;
+                        for (int j = 0; j < headerRow.LastCellNum; j++)
+                        {
+                            NPOI.SS.UserModel.ICell headerCell = headerRow.GetCell(j);
+                            if (headerCell != null && headerCell.StringCellValue == column.ColumnName)
+                            {
+                                columnIndex = j;
+                                break;
+                            }
+                        }
+
+                        // A header cell without text gives the column another name, which no header
+                        // matches; that column stays empty.
+                        NPOI.SS.UserModel.ICell currentCell = currentRow != null && columnIndex >= 0 ? currentRow.GetCell(columnIndex) : null;
+
+                        // 将单元格的值转换为字符串，处理空值情况
+                        dataRow[column] = currentCell != null ? currentCell.ToString() : null;
+                    }
+
+                    dataTable.Rows.Add(dataRow);
+                }
+            }
+            finally
+            {
+                // The table holds only copied strings, so it stays usable after the workbook is
+                // closed. A header that makes the read throw closes it too.
+                workbook.Close();
+            }
             return dataTable;
         }
 

@@ -64,74 +64,89 @@ namespace G120XAPN_Onebuttontuning
                 return;
             }
 
-            // Every bad cell shows its own message before the run stops. No parameter has been
-            // written at that point.
-            MotorData_Process();
-            if (!MotorData_validity)
+            // However the run ends from here on, the connection to the drive is closed.
+            try
             {
-                return;
-            }
-
-            WriteInverterSingleParameterbyS7("10", "I16", 0, "1", 2);
-            WriteInverterSingleParameterbyS7("15", "U32", 0, "41", 2); //恢复出厂设置后需要在P15中写入驱动宏41才能进行调试
-            // The pauses between groups give the drive time to accept the earlier writes before
-            // the next ones go in.
-            Thread.Sleep(3000);
-            WriteInverterSingleParameterbyS7("96", "I16", 0, "0", 2); //启用ON/OFF1控制
-            Thread.Sleep(3000);
-            WriteInverterSingleParameterbyS7("304", "Float", 0, motor_voltage, 2);  // Motor Voltage
-            WriteInverterSingleParameterbyS7("305", "Float", 0, motor_current, 2);  // Motor Current
-            WriteInverterSingleParameterbyS7("307", "Float", 0, motor_power, 2);  // Motor Power     
-            WriteInverterSingleParameterbyS7("308", "Float", 0, motor_powerfactor, 2);  // Motor PowerFactor
-            WriteInverterSingleParameterbyS7("310", "Float", 0, motor_frequency, 2);  // Motor Frequency
-            WriteInverterSingleParameterbyS7("311", "Float", 0, motor_speed, 2);  // Motor Speed
-
-            ControlMode = dt.Rows[7][1].ToString();  //控制方式
-
-            Thread.Sleep(3000);
-            // A blank control mode is not written; Identification reports it.
-            if (ControlMode != "")
-                WriteInverterSingleParameterbyS7("1300", "I16", 0, ControlMode, 2); // P1300
-            WriteInverterSingleParameterbyS7("3900", "I16", 0, "3", 2);
-
-            string P10value12 = p10value();
-            DateTime _t1 = DateTime.Now;
-            // Polls P10 with no pause until it reads "0". After 10 s the loop gives up silently
-            // and identification still starts.
-            while (P10value12 != "0") //等待变为0
-            {
-                DateTime _t2 = DateTime.Now;
-                P10value12 = p10value();
-                TimeSpan _t3 = _t2 - _t1;
-                if (_t3.TotalSeconds > 10)
+                // Every bad cell shows its own message before the run stops. No parameter has been
+                // written at that point.
+                MotorData_Process();
+                if (!MotorData_validity)
                 {
-                    break;
+                    return;
+                }
+
+                WriteInverterSingleParameterbyS7("10", "I16", 0, "1", 2);
+                WriteInverterSingleParameterbyS7("15", "U32", 0, "41", 2); //恢复出厂设置后需要在P15中写入驱动宏41才能进行调试
+                // The pauses between groups give the drive time to accept the earlier writes before
+                // the next ones go in.
+                Thread.Sleep(3000);
+                WriteInverterSingleParameterbyS7("96", "I16", 0, "0", 2); //启用ON/OFF1控制
+                Thread.Sleep(3000);
+                // A refused motor-data write ends the run after its message.
+                WriteInverterSingleParameterbyS7("304", "Float", 0, motor_voltage, 2);  // Motor Voltage
+                if (!IsWriteSuccess) return;
+                WriteInverterSingleParameterbyS7("305", "Float", 0, motor_current, 2);  // Motor Current
+                if (!IsWriteSuccess) return;
+                WriteInverterSingleParameterbyS7("307", "Float", 0, motor_power, 2);  // Motor Power     
+                if (!IsWriteSuccess) return;
+                WriteInverterSingleParameterbyS7("308", "Float", 0, motor_powerfactor, 2);  // Motor PowerFactor
+                if (!IsWriteSuccess) return;
+                WriteInverterSingleParameterbyS7("310", "Float", 0, motor_frequency, 2);  // Motor Frequency
+                if (!IsWriteSuccess) return;
+                WriteInverterSingleParameterbyS7("311", "Float", 0, motor_speed, 2);  // Motor Speed
+                if (!IsWriteSuccess) return;
+
+                ControlMode = dt.Rows[7][1].ToString();  //控制方式
+
+                Thread.Sleep(3000);
+                // A blank control mode is not written; Identification reports it.
+                if (ControlMode != "")
+                    WriteInverterSingleParameterbyS7("1300", "I16", 0, ControlMode, 2); // P1300
+                WriteInverterSingleParameterbyS7("3900", "I16", 0, "3", 2);
+
+                string P10value12 = p10value();
+                DateTime _t1 = DateTime.Now;
+                // Polls P10 with no pause until it reads "0". After 10 s the loop gives up silently
+                // and identification still starts.
+                while (P10value12 != "0") //等待变为0
+                {
+                    DateTime _t2 = DateTime.Now;
+                    P10value12 = p10value();
+                    TimeSpan _t3 = _t2 - _t1;
+                    if (_t3.TotalSeconds > 10)
+                    {
+                        break;
+                    }
+                }
+
+                // Declining either of the first two prompts leaves IsMotorIdSuccess true, so the macro
+                // is still written and the settings are still saved.
+                Identification();
+
+                if (!IsMotorIdSuccess)
+                {
+                    StopInverter();
+
+                    // After a failed identification, P1910 and P1960 are written back to 0.
+                    WriteInverterSingleParameterbyS7("1910", "I16", 0, "0", 2);
+                    WriteInverterSingleParameterbyS7("1960", "I16", 0, "0", 2);
+                    MessageBox.Show("优化未完成，请检查变频器r2状态，并重新开始");
+                }
+                else
+                {                    
+                    // The macro is written before the RAM-to-ROM copy so that the macro values are
+                    // saved too. Without the parameter list the run stops there, after the message
+                    // of ReadAnySheetofExcel.
+                    WriteMacroData();
+                    if (dt1 == null)
+                    { return; }
+                    CopyRamToROM();
+                    MessageBox.Show("一键调试完成");
                 }
             }
-
-            // Declining either of the first two prompts leaves IsMotorIdSuccess true, so the macro
-            // is still written and the settings are still saved.
-            Identification();
-
-            if (!IsMotorIdSuccess)
+            finally
             {
-                StopInverter();
-
-                // After a failed identification, P1910 and P1960 are written back to 0.
-                WriteInverterSingleParameterbyS7("1910", "I16", 0, "0", 2);
-                WriteInverterSingleParameterbyS7("1960", "I16", 0, "0", 2);
-                MessageBox.Show("优化未完成，请检查变频器r2状态，并重新开始");
-            }
-            else
-            {                    
-                // The macro is written before the RAM-to-ROM copy so that the macro values are
-                // saved too. Without the parameter list the run stops there, after the message
-                // of ReadAnySheetofExcel.
-                WriteMacroData();
-                if (dt1 == null)
-                { return; }
-                CopyRamToROM();
-                MessageBox.Show("一键调试完成");
+                G120XA.Disconnect();
             }
 
         }
@@ -292,42 +307,47 @@ namespace G120XAPN_Onebuttontuning
             }
             var workbook = new NPOI.XSSF.UserModel.XSSFWorkbook(pkg);
             
-            NPOI.SS.UserModel.ISheet sheet = workbook.GetSheetAt(0);
-
-            // 添加列头
-            NPOI.SS.UserModel.IRow headerRow = sheet.GetRow(0);
-            foreach (NPOI.SS.UserModel.ICell cell in headerRow)
+            try
             {
-                string columnName = cell.StringCellValue;
-                dt.Columns.Add(columnName);
-            }
+                NPOI.SS.UserModel.ISheet sheet = workbook.GetSheetAt(0);
 
-            // 添加数据行
-            for (int i = 1; i <= sheet.LastRowNum; i++)
-            {
-                NPOI.SS.UserModel.IRow dataRow = sheet.GetRow(i);
-                DataRow newRow = dt.NewRow();
-                foreach (DataColumn column in dt.Columns)
+                // 添加列头
+                NPOI.SS.UserModel.IRow headerRow = sheet.GetRow(0);
+                foreach (NPOI.SS.UserModel.ICell cell in headerRow)
                 {
-                    int columnIndex = -1;
-                    for (int j = 0; j < headerRow.LastCellNum; j++)
-                    {
-                        NPOI.SS.UserModel.ICell headercell = headerRow.GetCell(j);
-                        // For each column, the first header cell with matching text gives the cell
-                        // position.
-                        if (headercell != null && headercell.StringCellValue == column.ColumnName)
-                        {
-                            columnIndex = j;
-                            break;
-                        }
-                    }
-                    NPOI.SS.UserModel.ICell cell = dataRow != null ? dataRow.GetCell(columnIndex) : null;
-                    newRow[column] = cell != null ? cell.ToString() : null;
+                    string columnName = cell.StringCellValue;
+                    dt.Columns.Add(columnName);
                 }
-                dt.Rows.Add(newRow);
-            }
 
-            workbook.Close();
+                // 添加数据行
+                for (int i = 1; i <= sheet.LastRowNum; i++)
+                {
+                    NPOI.SS.UserModel.IRow dataRow = sheet.GetRow(i);
+                    DataRow newRow = dt.NewRow();
+                    foreach (DataColumn column in dt.Columns)
+                    {
+                        int columnIndex = -1;
+                        for (int j = 0; j < headerRow.LastCellNum; j++)
+                        {
+                            NPOI.SS.UserModel.ICell headercell = headerRow.GetCell(j);
+                            // For each column, the first header cell with matching text gives the cell
+                            // position.
+                            if (headercell != null && headercell.StringCellValue == column.ColumnName)
+                            {
+                                columnIndex = j;
+                                break;
+                            }
+                        }
+                        NPOI.SS.UserModel.ICell cell = dataRow != null ? dataRow.GetCell(columnIndex) : null;
+                        newRow[column] = cell != null ? cell.ToString() : null;
+                    }
+                    dt.Rows.Add(newRow);
+                }
+            }
+            finally
+            {
+                workbook.Close();
+            }
             return dt;
         }
         /// <summary>
@@ -565,7 +585,11 @@ namespace G120XAPN_Onebuttontuning
             if (IdleStatus[0] == "31")
             {
                 StartInverter();//启动驱动
-                IdentificationDone();   //等待辨识完成，正常情况下电机会转动，然后停止
+                // A refused control-word write leaves the drive stopped: identification failed.
+                if (IsWriteSuccess)
+                    IdentificationDone();   //等待辨识完成，正常情况下电机会转动，然后停止
+                else
+                    IsMotorIdSuccess = false;
                 StopInverter();
             }
             else
@@ -614,8 +638,11 @@ namespace G120XAPN_Onebuttontuning
             // P840 is set before the control word, and P796 is written 0 and then 1 with 500 ms
             // between. This gives P796 a 0-to-1 change even if it was already 1.
             WriteInverterSingleParameterbyS7("840", "U32", 0, "47381504", 2);//内部控制字
+            if (!IsWriteSuccess) return;
             WriteInverterSingleParameterbyS7("795", "U32", 0, "1", 2);//地控制字
+            if (!IsWriteSuccess) return;
             WriteInverterSingleParameterbyS7("796", "U32", 0, "0", 2);//地控制字
+            if (!IsWriteSuccess) return;
             Thread.Sleep(500);
             WriteInverterSingleParameterbyS7("796", "U32", 0, "1", 2);//地控制字
 
@@ -720,7 +747,8 @@ namespace G120XAPN_Onebuttontuning
         }
         private void WriteInverterSingleParameterbyS7(string parameterNo, string parameterDataType, int parameterIndex, string ParametersValue, int ObjectNO)
         {
-            // A failed write only shows a message. Callers continue with the next step either way.
+            // A failed write shows a message and leaves IsWriteSuccess false. The motor-data and
+            // control-word steps stop on it; the others continue with the next step.
             IsWriteSuccess = false;
 
             int r;

@@ -37,94 +37,102 @@ namespace G120XA_Upload
                 System.Windows.Forms.MessageBox.Show("无法建立与G120XA变频器的通讯，请检查设备状态");
                 return;
             }
-            string file_out = @"C:\Siemens Drive\OutputExcel.xlsx";
-            DataTable dt_t = new DataTable();
-            //读取 excel
-            string filename_t;
-            filename_t= @"C:\Siemens Drive\G120XA parameter list-202008_V1.03Cn.xlsx";
-            DataTable data_t = ReadExcelByNPOI(filename_t, true);
-            // The list could not be read; ReadExcelByNPOI has logged why.
-            if (data_t == null)
+            // However the upload ends from here on, the connection to the drive is closed.
+            try
             {
-                System.Windows.Forms.MessageBox.Show("读取参数列表失败，请检查参数列表Excel是否处于关闭状态");
-                return;
-            }
-            // The three columns are left unnamed, so they take the DataTable default names, which
-            // become the header row of the output.
-            dt_t.Columns.Add();
-            dt_t.Columns.Add();
-            dt_t.Columns.Add();
-            for (int i_t = 0; i_t < data_t.Rows.Count; i_t++)
-            {
-                dt_t.Rows.Add();
-                dt_t.Rows[i_t][0] = data_t.Rows[i_t][0];
-                dt_t.Rows[i_t][1] = data_t.Rows[i_t][1];
-                // The "r" or "p" prefix is stripped so that the rest parses with Convert.ToInt32
-                // in the reader; any other text left in the cell makes that parse throw.
-                string G120XA_P_t = data_t.Rows[i_t][0].ToString().Replace("r", "").Replace("p", "").Trim();
-                // A description tagged "BI:" or "CI:" overrides the type column, and the value is
-                // read as a U32 interconnection word.
-                if (data_t.Rows[i_t][1].ToString().Contains("BI:") || data_t.Rows[i_t][1].ToString().Contains("CI:"))
+                string file_out = @"C:\Siemens Drive\OutputExcel.xlsx";
+                DataTable dt_t = new DataTable();
+                //读取 excel
+                string filename_t;
+                filename_t= @"C:\Siemens Drive\G120XA parameter list-202008_V1.03Cn.xlsx";
+                DataTable data_t = ReadExcelByNPOI(filename_t, true);
+                // The list could not be read; ReadExcelByNPOI has logged why.
+                if (data_t == null)
                 {
-                    // data_type is a field and is set again for every row before it is used.
-                    data_type = "BICO";
+                    System.Windows.Forms.MessageBox.Show("读取参数列表失败，请检查参数列表Excel是否处于关闭状态");
+                    return;
                 }
-                else
+                // The three columns are left unnamed, so they take the DataTable default names, which
+                // become the header row of the output.
+                dt_t.Columns.Add();
+                dt_t.Columns.Add();
+                dt_t.Columns.Add();
+                for (int i_t = 0; i_t < data_t.Rows.Count; i_t++)
                 {
-                    data_type = data_t.Rows[i_t][2].ToString();
-                }
+                    dt_t.Rows.Add();
+                    dt_t.Rows[i_t][0] = data_t.Rows[i_t][0];
+                    dt_t.Rows[i_t][1] = data_t.Rows[i_t][1];
+                    // The "r" or "p" prefix is stripped so that the rest parses with Convert.ToInt32
+                    // in the reader; any other text left in the cell makes that parse throw.
+                    string G120XA_P_t = data_t.Rows[i_t][0].ToString().Replace("r", "").Replace("p", "").Trim();
+                    // A description tagged "BI:" or "CI:" overrides the type column, and the value is
+                    // read as a U32 interconnection word.
+                    if (data_t.Rows[i_t][1].ToString().Contains("BI:") || data_t.Rows[i_t][1].ToString().Contains("CI:"))
+                    {
+                        // data_type is a field and is set again for every row before it is used.
+                        data_type = "BICO";
+                    }
+                    else
+                    {
+                        data_type = data_t.Rows[i_t][2].ToString();
+                    }
 
-                if (data_t.Rows[i_t][0].ToString().Contains("r"))
-                {
-                    // The reader has no 8-bit branch, so U8 is read as U16.
-                    if (data_type == "U8") data_type = "U16";
-                    para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, data_type, 0, 2);
-                    // The float goes through text and comes back with three decimals, so 50 is
-                    // written as "50.000".
-                    if (data_type == "Float" && para_value[0] != null)
+                    if (data_t.Rows[i_t][0].ToString().Contains("r"))
                     {
-                        float data_r_float = Convert.ToSingle(para_value[0]);
-                        para_value[0] = data_r_float.ToString("f3");
+                        // The reader has no 8-bit branch, so U8 is read as U16.
+                        if (data_type == "U8") data_type = "U16";
+                        para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, data_type, 0, 2);
+                        // The float goes through text and comes back with three decimals, so 50 is
+                        // written as "50.000".
+                        if (data_type == "Float" && para_value[0] != null)
+                        {
+                            float data_r_float = Convert.ToSingle(para_value[0]);
+                            para_value[0] = data_r_float.ToString("f3");
+                        }
                     }
-                }
-                else
-                {
-                    switch (data_type)
+                    else
                     {
-                        case "U8":
-                            para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "U16", 0, 2);
-                            break;
-                        case "U16":
-                            para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "U16", 0, 2);
-                            break;
-                        case "U32":
-                            para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "U32", 0, 2);
-                            break;
-                        case "I16":
-                            para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "I16", 0, 2);
-                            break;
-                        case "I32":
-                            para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "I32", 0, 2);
-                            break;
-                        case "Float":
-                            para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "Float", 0, 2);
-                            if (!(para_value[0] == null))
-                            {
-                                float data_float = Convert.ToSingle(para_value[0]);
-                                para_value[0] = data_float.ToString("f3");
-                            }
-                            break;
-                        case "BICO":
-                            para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "U32", 0, 2);
-                            para_value[0] = StringToBico(para_value[0]);
-                            break;
+                        switch (data_type)
+                        {
+                            case "U8":
+                                para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "U16", 0, 2);
+                                break;
+                            case "U16":
+                                para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "U16", 0, 2);
+                                break;
+                            case "U32":
+                                para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "U32", 0, 2);
+                                break;
+                            case "I16":
+                                para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "I16", 0, 2);
+                                break;
+                            case "I32":
+                                para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "I32", 0, 2);
+                                break;
+                            case "Float":
+                                para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "Float", 0, 2);
+                                if (!(para_value[0] == null))
+                                {
+                                    float data_float = Convert.ToSingle(para_value[0]);
+                                    para_value[0] = data_float.ToString("f3");
+                                }
+                                break;
+                            case "BICO":
+                                para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "U32", 0, 2);
+                                para_value[0] = StringToBico(para_value[0]);
+                                break;
+                        }
                     }
-                }
                 
-                // Only the first slot of the result goes to the output table.
-                dt_t.Rows[i_t][2] = para_value[0];
+                    // Only the first slot of the result goes to the output table.
+                    dt_t.Rows[i_t][2] = para_value[0];
+                }
+                WriteExcelByNPOI(dt_t, file_out);
             }
-            WriteExcelByNPOI(dt_t, file_out);
+            finally
+            {
+                G120XA.Disconnect();
+            }
         }
 
 
