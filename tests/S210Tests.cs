@@ -89,9 +89,9 @@ namespace Tests
             using (var dir = new WorkDir())
             using (var dialogs = new Dialogs())
             {
-                Assert.Equal("", Run(dir, false, "", opens: false));
+                Assert.Equal("portal closed" + Environment.NewLine, Run(dir, false, "", opens: false));
                 Assert.Equal(new[] { "没有打开任何项目，调试结束。" }, dialogs.Texts);
-                Assert.Equal("", Run(dir, false, Path.Combine(dir.Dir, "missing.ap"), opens: false));
+                Assert.Equal("portal closed" + Environment.NewLine, Run(dir, false, Path.Combine(dir.Dir, "missing.ap"), opens: false));
                 Assert.StartsWith("项目无法打开的原因：", dialogs.Texts[1]);
                 Assert.Equal("没有打开任何项目，调试结束。", dialogs.Last);
             }

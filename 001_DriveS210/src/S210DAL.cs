@@ -72,135 +72,159 @@ namespace Drive_S210
             // Copies the spreadsheet template from the startup folder if it is missing, before it
             // is read below.
             checkforFile(rootPath, fileDir);//判断是否已经有文件
-            if (dr_ok == true)
+            // Each call starts its own host instance, which ends with the call however it ends.
+            try
             {
-                if (Directory.Exists(@"C:/Siemens Drive/01_S210_OneButton_Config_Commissioning"))
+                if (dr_ok == true)
                 {
-                    DateTime dtNow = new DateTime();
-                    dtNow = DateTime.Now;
-                    // Components are not zero-padded, so second 7 gives "_7", not "_07".
-                    string nowMark = dtNow.Year.ToString() + "_" + dtNow.Month.ToString() + "_" + dtNow.Day.ToString() + "_" + dtNow.Hour.ToString() + "_" + dtNow.Minute.ToString() + "_" + dtNow.Second.ToString();
-                    string newpath = @"C:/Siemens Drive/" + nowMark;
-                    string oldpath = @"C:/Siemens Drive/01_S210_OneButton_Config_Commissioning";
-                    // Frees the folder name that MyNewProject creates again under rootPath.
-                    Directory.Move(oldpath, newpath);
-                    string str = "原项目: " + @oldpath + " 已经备份至: " + newpath;
-                    MessageBox.Show(str, "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+                    if (Directory.Exists(@"C:/Siemens Drive/01_S210_OneButton_Config_Commissioning"))
+                    {
+                        DateTime dtNow = new DateTime();
+                        dtNow = DateTime.Now;
+                        // Components are not zero-padded, so second 7 gives "_7", not "_07".
+                        string nowMark = dtNow.Year.ToString() + "_" + dtNow.Month.ToString() + "_" + dtNow.Day.ToString() + "_" + dtNow.Hour.ToString() + "_" + dtNow.Minute.ToString() + "_" + dtNow.Second.ToString();
+                        string newpath = @"C:/Siemens Drive/" + nowMark;
+                        string oldpath = @"C:/Siemens Drive/01_S210_OneButton_Config_Commissioning";
+                        // Frees the folder name that MyNewProject creates again under rootPath.
+                        Directory.Move(oldpath, newpath);
+                        string str = "原项目: " + @oldpath + " 已经备份至: " + newpath;
+                        MessageBox.Show(str, "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+                    }
+                    //新建项目
+                    tiaPortal = new TiaPortal(TiaPortalMode.WithoutUserInterface);
+                    projects = tiaPortal.Projects;
+                    MyNewProject(rootPath);
+                    if (tiaProject == null)
+                    {
+                        return Result;
+                    }
                 }
-                //新建项目
-                tiaPortal = new TiaPortal(TiaPortalMode.WithoutUserInterface);
-                projects = tiaPortal.Projects;
-                MyNewProject(rootPath);
-                if (tiaProject == null)
+                if (dr_ok == false)
+                {
+                    tiaPortal = new TiaPortal(TiaPortalMode.WithoutUserInterface);
+                    projects = tiaPortal.Projects;
+
+                    if (OpenMyProject(OpenProjectpath) == true)
+                    {
+
+                    }
+                    else
+                    {
+                        MessageBox.Show("没有打开任何项目，调试结束。", "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+                        return Result;
+                    }
+
+                }
+
+
+                string path = rootPath + @"\S210_Device_List.xlsx";
+                // Values sit in column 2. Rows 0 to 7 hold name, count, IP, drive order number,
+                // version, motor order number, main telegram and torque telegram. Parameters start at
+                // row 8.
+                DataTable dt = ReadAnySheetofExcel(path, "sheet" + Convert.ToString(1));
+                // The list could not be read; ReadAnySheetofExcel has shown why.
+                if (dt == null)
                 {
                     return Result;
                 }
-            }
-            if (dr_ok == false)
-            {
-                TiaPortal tiaPortal = new TiaPortal(TiaPortalMode.WithoutUserInterface);
-                projects = tiaPortal.Projects;
+                s210Model.DriveOrderNo = dt.Rows[3][2].ToString();//x要修改
+                // Characters 15 and 17 become the wildcard "x". The cell must hold at least 18
+                // characters, or Remove throws.
+                s210Model.DriveOrderNo = s210Model.DriveOrderNo.Remove(15, 1);
+                s210Model.DriveOrderNo = s210Model.DriveOrderNo.Insert(15, "x");
+                s210Model.DriveOrderNo = s210Model.DriveOrderNo.Remove(17, 1);
+                s210Model.DriveOrderNo = s210Model.DriveOrderNo.Insert(17, "x");
+                // DeviceCreat adds "/V" in front of this value, so the cell holds the version without
+                // it.
+                s210Model.DriveVersions = dt.Rows[4][2].ToString();//V 要加上
 
-                if (OpenMyProject(OpenProjectpath) == true)
+                s210Model.MotorOrderNo = dt.Rows[5][2].ToString();
+                // Characters 12, 14, 16 and 17 become "x". The cell needs at least 18 characters.
+                s210Model.MotorOrderNo = s210Model.MotorOrderNo.Remove(12, 1);
+                s210Model.MotorOrderNo = s210Model.MotorOrderNo.Insert(12, "x");
+                s210Model.MotorOrderNo = s210Model.MotorOrderNo.Remove(14, 1);
+                s210Model.MotorOrderNo = s210Model.MotorOrderNo.Insert(14, "x");
+                s210Model.MotorOrderNo = s210Model.MotorOrderNo.Remove(16, 1);
+                s210Model.MotorOrderNo = s210Model.MotorOrderNo.Insert(16, "x");
+                s210Model.MotorOrderNo = s210Model.MotorOrderNo.Remove(17, 1);
+                s210Model.MotorOrderNo = s210Model.MotorOrderNo.Insert(17, "x");
+
+                s210Model.DriveName = dt.Rows[0][2].ToString();
+                s210Model.DriveIP = dt.Rows[2][2].ToString();
+                s210Model.MainTelegramNo = Convert.ToInt32(dt.Rows[6][2].ToString());
+                // Any value other than exactly "750" means no torque telegram.
+                if ((dt.Rows[7][2].ToString() == "750"))
                 {
-
+                    s210Model.TorqueTelegramNo = 750;
                 }
                 else
-                {
-                    MessageBox.Show("没有打开任何项目，调试结束。", "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
-                    return Result;
-                }
+                    s210Model.TorqueTelegramNo = 0;
 
-            }
+                string d1 = dt.Rows[8][1].ToString();
+                string d2 = dt.Rows[8][2].ToString();
+                int P_Row_number = 8;
+                bool IN_OR_NOT = true;
 
-
-            string path = rootPath + @"\S210_Device_List.xlsx";
-            // Values sit in column 2. Rows 0 to 7 hold name, count, IP, drive order number,
-            // version, motor order number, main telegram and torque telegram. Parameters start at
-            // row 8.
-            DataTable dt = ReadAnySheetofExcel(path, "sheet" + Convert.ToString(1));
-            // The list could not be read; ReadAnySheetofExcel has shown why.
-            if (dt == null)
-            {
-                return Result;
-            }
-            s210Model.DriveOrderNo = dt.Rows[3][2].ToString();//x要修改
-            // Characters 15 and 17 become the wildcard "x". The cell must hold at least 18
-            // characters, or Remove throws.
-            s210Model.DriveOrderNo = s210Model.DriveOrderNo.Remove(15, 1);
-            s210Model.DriveOrderNo = s210Model.DriveOrderNo.Insert(15, "x");
-            s210Model.DriveOrderNo = s210Model.DriveOrderNo.Remove(17, 1);
-            s210Model.DriveOrderNo = s210Model.DriveOrderNo.Insert(17, "x");
-            // DeviceCreat adds "/V" in front of this value, so the cell holds the version without
-            // it.
-            s210Model.DriveVersions = dt.Rows[4][2].ToString();//V 要加上
-
-            s210Model.MotorOrderNo = dt.Rows[5][2].ToString();
-            // Characters 12, 14, 16 and 17 become "x". The cell needs at least 18 characters.
-            s210Model.MotorOrderNo = s210Model.MotorOrderNo.Remove(12, 1);
-            s210Model.MotorOrderNo = s210Model.MotorOrderNo.Insert(12, "x");
-            s210Model.MotorOrderNo = s210Model.MotorOrderNo.Remove(14, 1);
-            s210Model.MotorOrderNo = s210Model.MotorOrderNo.Insert(14, "x");
-            s210Model.MotorOrderNo = s210Model.MotorOrderNo.Remove(16, 1);
-            s210Model.MotorOrderNo = s210Model.MotorOrderNo.Insert(16, "x");
-            s210Model.MotorOrderNo = s210Model.MotorOrderNo.Remove(17, 1);
-            s210Model.MotorOrderNo = s210Model.MotorOrderNo.Insert(17, "x");
-
-            s210Model.DriveName = dt.Rows[0][2].ToString();
-            s210Model.DriveIP = dt.Rows[2][2].ToString();
-            s210Model.MainTelegramNo = Convert.ToInt32(dt.Rows[6][2].ToString());
-            // Any value other than exactly "750" means no torque telegram.
-            if ((dt.Rows[7][2].ToString() == "750"))
-            {
-                s210Model.TorqueTelegramNo = 750;
-            }
-            else
-                s210Model.TorqueTelegramNo = 0;
-
-            string d1 = dt.Rows[8][1].ToString();
-            string d2 = dt.Rows[8][2].ToString();
-            int P_Row_number = 8;
-            bool IN_OR_NOT = true;
-
-            // Reads number/value pairs downward. It stops at the first row where either cell is
-            // empty, or at the end of the table. Rows after a gap are ignored.
-            do
-            {
-                if (P_Row_number >= dt.Rows.Count)
-                {
-                    IN_OR_NOT = false;
-                    break;
-                }
-                string P_number = dt.Rows[P_Row_number][1].ToString();
-                string P_Value = dt.Rows[P_Row_number][2].ToString();
-
-                if ((P_number.Length > 0) && (P_Value.Length > 0))
-                {
-                    Parameter d = new Parameter() { Number = P_number, Value = P_Value };
-                    s210Model.Parameters.Add(d);
-                    P_Row_number = P_Row_number + 1;
-
-                }
-                else
-                {
-                    IN_OR_NOT = false;
-                }
-            } while (IN_OR_NOT == true);
-
-
-            CsNetWorkParam cs = new CsNetWorkParam();
-
-            List<CsNetWorkParam.Network> NetWorkInfo = cs.GetNetworkInformation();
-            // With no active adapter, NetworkName stays null and DeviceCreat refuses the download.
-            if (NetWorkInfo.Count > 0) s210Model.NetworkName = NetWorkInfo[0].Name;
-
-            if (dt.Rows[1][2].ToString() != "1")
-            {
-                int DriveCount1 = Convert.ToInt32(dt.Rows[1][2].ToString());
-                int DrivecountNum1 = 1;
+                // Reads number/value pairs downward. It stops at the first row where either cell is
+                // empty, or at the end of the table. Rows after a gap are ignored.
                 do
                 {
-                    s210Model.DriveName = dt.Rows[0][2].ToString() + "_" + DrivecountNum1.ToString();
+                    if (P_Row_number >= dt.Rows.Count)
+                    {
+                        IN_OR_NOT = false;
+                        break;
+                    }
+                    string P_number = dt.Rows[P_Row_number][1].ToString();
+                    string P_Value = dt.Rows[P_Row_number][2].ToString();
+
+                    if ((P_number.Length > 0) && (P_Value.Length > 0))
+                    {
+                        Parameter d = new Parameter() { Number = P_number, Value = P_Value };
+                        s210Model.Parameters.Add(d);
+                        P_Row_number = P_Row_number + 1;
+
+                    }
+                    else
+                    {
+                        IN_OR_NOT = false;
+                    }
+                } while (IN_OR_NOT == true);
+
+
+                CsNetWorkParam cs = new CsNetWorkParam();
+
+                List<CsNetWorkParam.Network> NetWorkInfo = cs.GetNetworkInformation();
+                // With no active adapter, NetworkName stays null and DeviceCreat refuses the download.
+                if (NetWorkInfo.Count > 0) s210Model.NetworkName = NetWorkInfo[0].Name;
+
+                if (dt.Rows[1][2].ToString() != "1")
+                {
+                    int DriveCount1 = Convert.ToInt32(dt.Rows[1][2].ToString());
+                    int DrivecountNum1 = 1;
+                    do
+                    {
+                        s210Model.DriveName = dt.Rows[0][2].ToString() + "_" + DrivecountNum1.ToString();
+                        try
+                        {
+                            DeviceCreat(s210Model);
+                            logHelper.WriteLog(s210Model.DriveName + " 创建驱动成功！");
+                            Result = true;
+                        }
+                        catch (Exception ex)
+                        {
+
+                            logHelper.WriteLog(ex.Message);
+                            MessageBox.Show(ex.Message, "操作提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        }
+                        // The IP advances even when creation threw, so addresses stay tied to the
+                        // suffix number. Result is true when at least one drive was created.
+                        s210Model.DriveIP = IPAdd(s210Model.DriveIP);
+                        DrivecountNum1 = DrivecountNum1 + 1;
+
+                    } while (DrivecountNum1 < DriveCount1 + 1);
+                }
+                else
+                {
                     try
                     {
                         DeviceCreat(s210Model);
@@ -213,30 +237,14 @@ namespace Drive_S210
                         logHelper.WriteLog(ex.Message);
                         MessageBox.Show(ex.Message, "操作提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
-                    // The IP advances even when creation threw, so addresses stay tied to the
-                    // suffix number. Result is true when at least one drive was created.
-                    s210Model.DriveIP = IPAdd(s210Model.DriveIP);
-                    DrivecountNum1 = DrivecountNum1 + 1;
+                }
 
-                } while (DrivecountNum1 < DriveCount1 + 1);
+                return Result;
             }
-            else
+            finally
             {
-                try
-                {
-                    DeviceCreat(s210Model);
-                    logHelper.WriteLog(s210Model.DriveName + " 创建驱动成功！");
-                    Result = true;
-                }
-                catch (Exception ex)
-                {
-
-                    logHelper.WriteLog(ex.Message);
-                    MessageBox.Show(ex.Message, "操作提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                }
+                if (tiaPortal != null) tiaPortal.Dispose();
             }
-
-            return Result;
         }
         //新建驱动
         private void DeviceCreat(S210Model s210Model)

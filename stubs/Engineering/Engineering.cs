@@ -23,9 +23,12 @@ namespace Siemens.Engineering
 {
     public enum TiaPortalMode { WithoutUserInterface }
 
-    public class TiaPortal
+    public class TiaPortal : IDisposable
     {
         public TiaPortal(TiaPortalMode mode) { }
+
+        /// <summary>Ends the host instance, its projects closed unsaved.</summary>
+        public void Dispose() { Console.WriteLine("portal closed"); }
 
         public ProjectComposition Projects { get; } = new ProjectComposition();
 
