@@ -114,152 +114,160 @@ namespace V20_Parameter_Upload_cn
             Excel.Workbook xBook = xApp.Workbooks.Open(fullname, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
             Excel.Worksheet xSheet2 = xBook.Worksheets[1];
 
-            // The last row of the sheet is never read. The arrays limit the list to 1500 rows.
-            for (int k = 0; k < dt.Rows.Count - 1; k++)
+            // Whatever the upload throws, Excel is closed, the drive set back to 9600 and the port
+            // closed (finally below); the backup is saved only when the upload is complete.
+            try
             {
-                parameterNumber[k] = dt.Rows[k][0].ToString(); //索引为1，即第2列
-                parameterDescription[k] = dt.Rows[k][1].ToString();
-                parameterDataType[k] = dt.Rows[k][2].ToString();
-                parameterModifyCondition[k] = dt.Rows[k][3].ToString();
-             
-                 CmdObject cmdObject = new CmdObject(parameterNumber[k], parameterDescription[k], parameterDataType[k], parameterModifyCondition[k]);
-             
-                // Each parameter is stepped through index 0 upward until an error reply ends it.
-                // Setting i to 255 is what ends the loop.
-                for (int i = 0; i < 255; i++)
+                // The last row of the sheet is never read. The arrays limit the list to 1500 rows.
+                for (int k = 0; k < dt.Rows.Count - 1; k++)
                 {
-           
-                    // Every request is sent twice and only the second reply is kept. The first
-                    // send fills cmd_parts as well, which is why each index adds two partitions.
-                    uss_Sendata(cmdObject.gen_cmd(i));
-                    ussReceive();
-                   System.Threading.Thread.Sleep(20);
-                    uss_Sendata(cmdObject.gen_cmd(i));
-                    string resp = ussReceive();
-
-                   cmdObject.cmd_parts[cmdObject.cmd_parts.Count-1].resp = resp;
-                    string a = "";
-                   int ret = cmdObject.resolve_resp(cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1],ref a);
-                    cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].ret = ret;
-                    if(ret == 4)
+                    parameterNumber[k] = dt.Rows[k][0].ToString(); //索引为1，即第2列
+                    parameterDescription[k] = dt.Rows[k][1].ToString();
+                    parameterDataType[k] = dt.Rows[k][2].ToString();
+                    parameterModifyCondition[k] = dt.Rows[k][3].ToString();
+             
+                     CmdObject cmdObject = new CmdObject(parameterNumber[k], parameterDescription[k], parameterDataType[k], parameterModifyCondition[k]);
+             
+                    // Each parameter is stepped through index 0 upward until an error reply ends it.
+                    // Setting i to 255 is what ends the loop.
+                    for (int i = 0; i < 255; i++)
                     {
-                       // The loop runs exactly once, giving a single retry with a 200 ms pause.
-                       for(int j=1; j<2; j++)
-                        {
-                           string s = cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].header+ cmdObject.cmd_parts[cmdObject.cmd_parts.Count-1].len + cmdObject.cmd_parts[cmdObject.cmd_parts.Count-1].addr + cmdObject.cmd_parts[cmdObject.cmd_parts.Count-1].mode + cmdObject.cmd_parts[cmdObject.cmd_parts.Count-1].param_id_str + cmdObject.cmd_parts[cmdObject.cmd_parts.Count-1].index + cmdObject.cmd_parts[cmdObject.cmd_parts.Count-1].step_str + cmdObject.cmd_parts[cmdObject.cmd_parts.Count-1].append +cmdObject.cmd_parts[cmdObject.cmd_parts.Count-1].tail;
+           
+                        // Every request is sent twice and only the second reply is kept. The first
+                        // send fills cmd_parts as well, which is why each index adds two partitions.
+                        uss_Sendata(cmdObject.gen_cmd(i));
+                        ussReceive();
+                       System.Threading.Thread.Sleep(20);
+                        uss_Sendata(cmdObject.gen_cmd(i));
+                        string resp = ussReceive();
 
-                            s = GetBCCXorCode(s);
-                            uss_Sendata(s);
-                            ussReceive();
-                            Thread.Sleep(200);
-                            uss_Sendata(s);
-                            cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].resp = ussReceive();
-                            ret = cmdObject.resolve_resp(cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1], ref a);
-                            cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].ret = ret;
+                       cmdObject.cmd_parts[cmdObject.cmd_parts.Count-1].resp = resp;
+                        string a = "";
+                       int ret = cmdObject.resolve_resp(cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1],ref a);
+                        cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].ret = ret;
+                        if(ret == 4)
+                        {
+                           // The loop runs exactly once, giving a single retry with a 200 ms pause.
+                           for(int j=1; j<2; j++)
+                            {
+                               string s = cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].header+ cmdObject.cmd_parts[cmdObject.cmd_parts.Count-1].len + cmdObject.cmd_parts[cmdObject.cmd_parts.Count-1].addr + cmdObject.cmd_parts[cmdObject.cmd_parts.Count-1].mode + cmdObject.cmd_parts[cmdObject.cmd_parts.Count-1].param_id_str + cmdObject.cmd_parts[cmdObject.cmd_parts.Count-1].index + cmdObject.cmd_parts[cmdObject.cmd_parts.Count-1].step_str + cmdObject.cmd_parts[cmdObject.cmd_parts.Count-1].append +cmdObject.cmd_parts[cmdObject.cmd_parts.Count-1].tail;
+
+                                s = GetBCCXorCode(s);
+                                uss_Sendata(s);
+                                ussReceive();
+                                Thread.Sleep(200);
+                                uss_Sendata(s);
+                                cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].resp = ussReceive();
+                                ret = cmdObject.resolve_resp(cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1], ref a);
+                                cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].ret = ret;
+                            }
+                            if (ret == 4)
+                            {
+                                cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].resp_append = a;
+                                cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].param_value = "错误001：参数上传出错";
+                                cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].para_numberWithStep = cmdObject.para_number + "[" + i.ToString() + "]";
+                                i = 255; ;
+                            }
+                       
                         }
-                        if (ret == 4)
+                        if (ret == 3) {
+                            cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].resp_append = a;
+                            cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].param_value = a ; // 读取得到参数
+                            // Index 1 is the second send of step 0, the same slot the export loop
+                            // reads first. So a parameter without indices is shown under its plain
+                            // number.
+                            cmdObject.cmd_parts[1].para_numberWithStep = cmdObject.para_number;
+                            i = 255;
+                        } else if (ret == 2) {
+                            i = 255;
+                        }
+                        else if (ret == 1) {
+                            i = 255;
+                        } else if (ret == -1) {
+                            cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].resp_append = a;
+                            cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].param_value = "错误002：参数上传出错";
+                            cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].para_numberWithStep = cmdObject.para_number + "[" + i.ToString() + "]";
+                            i = 255;
+                        }
+                        else if (ret == 0)
                         {
                             cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].resp_append = a;
-                            cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].param_value = "错误001：参数上传出错";
+                            cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].param_value = a;
                             cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].para_numberWithStep = cmdObject.para_number + "[" + i.ToString() + "]";
-                            i = 255; ;
+
+
                         }
-                       
-                    }
-                    if (ret == 3) {
-                        cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].resp_append = a;
-                        cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].param_value = a ; // 读取得到参数
-                        // Index 1 is the second send of step 0, the same slot the export loop
-                        // reads first. So a parameter without indices is shown under its plain
-                        // number.
-                        cmdObject.cmd_parts[1].para_numberWithStep = cmdObject.para_number;
-                        i = 255;
-                    } else if (ret == 2) {
-                        i = 255;
-                    }
-                    else if (ret == 1) {
-                        i = 255;
-                    } else if (ret == -1) {
-                        cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].resp_append = a;
-                        cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].param_value = "错误002：参数上传出错";
-                        cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].para_numberWithStep = cmdObject.para_number + "[" + i.ToString() + "]";
-                        i = 255;
-                    }
-                    else if (ret == 0)
-                    {
-                        cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].resp_append = a;
-                        cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].param_value = a;
-                        cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].para_numberWithStep = cmdObject.para_number + "[" + i.ToString() + "]";
-
 
                     }
+                    para.Add(cmdObject);
 
                 }
-                para.Add(cmdObject);
 
-            }
-
-            uint i1 = 0;
-            xSheet2.Cells[1, 1] = "参数号";
-            xSheet2.Cells[1, 2] = "解释";
-            xSheet2.Cells[1, 3] = "数据类型";
-            xSheet2.Cells[1, 4] = "可更改状态";
-            xSheet2.Cells[1, 5] = "参数值";
-            for (int c = 0; c < para.Count; c++)
-            {
-
-                // Two partitions per step. The final pair belongs to the step that ended the loop,
-                // so it is not written, unless it holds that step's upload error (-1, or 4 after
-                // the retry). Odd slots 2a + 1 hold the kept reply.
-                int rows = para[c].cmd_parts.Count / 2 - 1;
-                int last_ret = para[c].cmd_parts[para[c].cmd_parts.Count - 1].ret;
-                if (last_ret == -1 || last_ret == 4) rows++;
-                for(int a=0; a < rows; a++)
+                uint i1 = 0;
+                xSheet2.Cells[1, 1] = "参数号";
+                xSheet2.Cells[1, 2] = "解释";
+                xSheet2.Cells[1, 3] = "数据类型";
+                xSheet2.Cells[1, 4] = "可更改状态";
+                xSheet2.Cells[1, 5] = "参数值";
+                for (int c = 0; c < para.Count; c++)
                 {
 
-                    xSheet2.Cells[i1 + a + 2, 1] = para[c].cmd_parts[2 * a + 1].para_numberWithStep;
-                    xSheet2.Cells[i1 + a + 2, 2] = para[c].desc;
-                    xSheet2.Cells[i1 + a + 2, 3] = para[c].data_type;
-                    xSheet2.Cells[i1 + a + 2, 4] = para[c].chg_state;
+                    // Two partitions per step. The final pair belongs to the step that ended the loop,
+                    // so it is not written, unless it holds that step's upload error (-1, or 4 after
+                    // the retry). Odd slots 2a + 1 hold the kept reply.
+                    int rows = para[c].cmd_parts.Count / 2 - 1;
+                    int last_ret = para[c].cmd_parts[para[c].cmd_parts.Count - 1].ret;
+                    if (last_ret == -1 || last_ret == 4) rows++;
+                    for(int a=0; a < rows; a++)
+                    {
 
-                    xSheet2.Cells[i1 + a + 2, 5] = para[c].cmd_parts[2 * a + 1].param_value;
+                        xSheet2.Cells[i1 + a + 2, 1] = para[c].cmd_parts[2 * a + 1].para_numberWithStep;
+                        xSheet2.Cells[i1 + a + 2, 2] = para[c].desc;
+                        xSheet2.Cells[i1 + a + 2, 3] = para[c].data_type;
+                        xSheet2.Cells[i1 + a + 2, 4] = para[c].chg_state;
 
+                        xSheet2.Cells[i1 + a + 2, 5] = para[c].cmd_parts[2 * a + 1].param_value;
+
+                    }
+                    //要加上步数
+                    i1 = i1 + Convert.ToUInt32(rows);
                 }
-                //要加上步数
-                i1 = i1 + Convert.ToUInt32(rows);
-            }
 
-            xBook.Save();
-            xSheet2 = null;
-            if (xApp != null)
+                xBook.Save();
+            }
+            finally
             {
+                xSheet2 = null;
+                if (xApp != null)
+                {
 
-                xApp.UserControl = false;
-                if (xBook != null)
-                    try
-                    {
-                        xBook.Close(oMissing, oMissing, oMissing);
-                        xBook = null;
-                    }
-                    catch
-                    {
+                    xApp.UserControl = false;
+                    if (xBook != null)
+                        try
+                        {
+                            xBook.Close(oMissing, oMissing, oMissing);
+                            xBook = null;
+                        }
+                        catch
+                        {
 
-                    }
+                        }
+                }
+                xApp.Quit();
+
+                // The Excel process only exits after the COM object is released and a collection has
+                // run.
+                if (Marshal.IsComObject(xApp)) Marshal.ReleaseComObject(xApp);
+                var gen = GC.GetGeneration(xApp);
+                xApp = null;
+                GC.Collect(gen);
+                oMissing = null;
+                // The drive is set back to 9600 so it matches the port's default settings on the next
+                // run.
+                BaudRate(9600);
+                Thread.Sleep(200);
+                sp1.Close();
             }
-            xApp.Quit();
-
-            // The Excel process only exits after the COM object is released and a collection has
-            // run.
-            if (Marshal.IsComObject(xApp)) Marshal.ReleaseComObject(xApp);
-            var gen = GC.GetGeneration(xApp);
-            xApp = null;
-            GC.Collect(gen);
-            oMissing = null;
-            // The drive is set back to 9600 so it matches the port's default settings on the next
-            // run.
-            BaudRate(9600);
-            Thread.Sleep(200);
-            sp1.Close();
             MessageBox.Show("上传结束");
 
         }
