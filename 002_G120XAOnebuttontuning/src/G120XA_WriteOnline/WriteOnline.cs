@@ -736,8 +736,9 @@ namespace G120XA_WriteOnline
       // one-second wait or during any retry loop.
       Thread.Sleep(1000);
       this.sendback[199] = spRead(this.rectemp);
-      // 20 zero bytes written as text, in the same spaced format spRead returns.
-      string zero = "00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00";
+      // A 20-byte reply whose bytes after the length are all zero, as spRead returns it: 02, the
+      // length 0x12 as "18", then 18 zero bytes.
+      string zero = "02 18 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00";
       if (this.sendback[199] == null || this.sendback[199] == zero)
       {
         sendback = false;
