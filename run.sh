@@ -10,7 +10,7 @@ mkdir -p build/run
 gcc -shared -fPIC -O2 -o build/libptyshim.so stubs/pty/ptyshim.c -ldl
 run=$root/build/run
 cd "$run"
-trap 'kill $(jobs -p) 2>/dev/null' EXIT
+trap 'kill $(jobs -p) 2>/dev/null || true' EXIT
 
 g120xa_lists=("$root/002_G120XAOnebuttontuning/src/G120XA_Onebuttontuning/G120XA_Device_List.xlsm"
   "$root/003_G120XAPNparametermodify/src/G120XA_Upload/G120XA parameter list-202008_V1.03Cn.xlsx")
