@@ -52,8 +52,7 @@ namespace Drive_S210
                     // "00:1B:1C:2D:3E:4F:". The next line drops the trailing colon; an interface
                     // without a physical address gives an empty string.
                     string macAddress = Regex.Replace(pAddress.ToString(), ".{2}", "$0:");
-                    string mac = macAddress.TrimEnd(':');
-                    temp.Mac = mac;
+                    temp.Mac = macAddress.TrimEnd(':');
 
 
                     NetWorkInfo.Add(temp);

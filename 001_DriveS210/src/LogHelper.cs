@@ -23,7 +23,7 @@ namespace Drive_S210
             {
                 Directory.CreateDirectory(logdir);
             }
-            string Logname = AppDomain.CurrentDomain.BaseDirectory + "Log" + "\\" + DateTime.Now.ToString("yyyy-MM-dd") + ".txt";
+            string Logname = logdir + "\\" + DateTime.Now.ToString("yyyy-MM-dd") + ".txt";
 
             try
             {
@@ -49,7 +49,7 @@ namespace Drive_S210
                     using (StreamWriter sw = File.AppendText(Logname))
                     {
                         sw.WriteLine("异常：" + ex.Message);
-                        sw.WriteLine("时间：" + DateTime.Now.ToString("yyy-MM-dd HH:mm:ss"));
+                        sw.WriteLine("时间：" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
                         sw.WriteLine("**************************************************");
                         sw.WriteLine();
                         sw.Flush();

@@ -64,8 +64,8 @@ namespace Drive_S210
         }
 
         //一键自动创建S210驱动
-        //bool dr_ok  需要备份吗？（T--需要重新创建新的项目  F--调用现有的项目创建S210）
-        public bool BeginCreatS210(bool dr_ok, string OpenProjectpath)
+        //bool newProject  需要备份吗？（T--需要重新创建新的项目  F--调用现有的项目创建S210）
+        public bool BeginCreatS210(bool newProject, string OpenProjectpath)
         {
             bool Result = false;
             string fileDir = System.Windows.Forms.Application.StartupPath;//当前目录
@@ -75,19 +75,18 @@ namespace Drive_S210
             // Each call starts its own host instance, which ends with the call however it ends.
             try
             {
-                if (dr_ok == true)
+                if (newProject == true)
                 {
                     if (Directory.Exists(@"C:/Siemens Drive/01_S210_OneButton_Config_Commissioning"))
                     {
-                        DateTime dtNow = new DateTime();
-                        dtNow = DateTime.Now;
+                        DateTime dtNow = DateTime.Now;
                         // Components are not zero-padded, so second 7 gives "_7", not "_07".
                         string nowMark = dtNow.Year.ToString() + "_" + dtNow.Month.ToString() + "_" + dtNow.Day.ToString() + "_" + dtNow.Hour.ToString() + "_" + dtNow.Minute.ToString() + "_" + dtNow.Second.ToString();
                         string newpath = @"C:/Siemens Drive/" + nowMark;
                         string oldpath = @"C:/Siemens Drive/01_S210_OneButton_Config_Commissioning";
                         // Frees the folder name that MyNewProject creates again under rootPath.
                         Directory.Move(oldpath, newpath);
-                        string str = "原项目: " + @oldpath + " 已经备份至: " + newpath;
+                        string str = "原项目: " + oldpath + " 已经备份至: " + newpath;
                         MessageBox.Show(str, "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
                     }
                     //新建项目
@@ -99,7 +98,7 @@ namespace Drive_S210
                         return Result;
                     }
                 }
-                if (dr_ok == false)
+                if (newProject == false)
                 {
                     tiaPortal = new TiaPortal(TiaPortalMode.WithoutUserInterface);
                     projects = tiaPortal.Projects;
@@ -121,7 +120,7 @@ namespace Drive_S210
                 // Values sit in column 2. Rows 0 to 7 hold name, count, IP, drive order number,
                 // version, motor order number, main telegram and torque telegram. Parameters start at
                 // row 8.
-                DataTable dt = ReadAnySheetofExcel(path, "sheet" + Convert.ToString(1));
+                DataTable dt = ReadAnySheetofExcel(path, "sheet1");
                 // The list could not be read; ReadAnySheetofExcel has shown why.
                 if (dt == null)
                 {
@@ -199,11 +198,11 @@ namespace Drive_S210
 
                 if (dt.Rows[1][2].ToString() != "1")
                 {
-                    int DriveCount1 = Convert.ToInt32(dt.Rows[1][2].ToString());
-                    int DrivecountNum1 = 1;
+                    int DriveCount = Convert.ToInt32(dt.Rows[1][2].ToString());
+                    int DriveNumber = 1;
                     do
                     {
-                        s210Model.DriveName = dt.Rows[0][2].ToString() + "_" + DrivecountNum1.ToString();
+                        s210Model.DriveName = dt.Rows[0][2].ToString() + "_" + DriveNumber.ToString();
                         try
                         {
                             DeviceCreat(s210Model);
@@ -219,9 +218,9 @@ namespace Drive_S210
                         // The IP advances even when creation threw, so addresses stay tied to the
                         // suffix number. Result is true when at least one drive was created.
                         s210Model.DriveIP = IPAdd(s210Model.DriveIP);
-                        DrivecountNum1 = DrivecountNum1 + 1;
+                        DriveNumber = DriveNumber + 1;
 
-                    } while (DrivecountNum1 < DriveCount1 + 1);
+                    } while (DriveNumber < DriveCount + 1);
                 }
                 else
                 {
@@ -262,7 +261,7 @@ namespace Drive_S210
 
 
             // Errors while setting the address are caught inside, so creation continues.
-            CreateDriveDeviceNetworkAtrribute(s210Device, s210Model.DriveIP, "");
+            CreateDriveDeviceNetworkAttribute(s210Device, s210Model.DriveIP, "");
 
 
             FC.DriveObject driveObject = s210Device.Items[0].GetService<FC.DriveObjectContainer>().DriveObjects[0];
@@ -300,11 +299,11 @@ namespace Drive_S210
                 // appears only when both succeed.
                 if (s210Model.NetworkName != null)
                 {
-                    bool result1 = DownloadDriveDevice(s210Device, s210Model.NetworkName);         //下载驱动
-                    if (result1 == true)
+                    bool downloaded = DownloadDriveDevice(s210Device, s210Model.NetworkName);         //下载驱动
+                    if (downloaded == true)
                     {
-                        bool result2 = OnlineDriveDevice(s210Device);
-                        if (result2 == true)
+                        bool online = OnlineDriveDevice(s210Device);
+                        if (online == true)
                         {
                             MessageBox.Show(s210Model.DriveName + "成功下载到指定的驱动器,请转到 TIA 的调试面板\n下执行【一键自动优化】功能", "操作提示", MessageBoxButtons.OK, MessageBoxIcon.Information);
                         }
@@ -354,11 +353,9 @@ namespace Drive_S210
             {
                 Directory.CreateDirectory(rtPath);//创建目录
                 string filename = "S210_Device_List.xlsx";//文件名s
-                string sourcePath = tpDir;
-                string targetPath = rootPath;
 
-                string sourceFile = System.IO.Path.Combine(sourcePath, filename);
-                string destFile = System.IO.Path.Combine(targetPath, filename);
+                string sourceFile = System.IO.Path.Combine(tpDir, filename);
+                string destFile = System.IO.Path.Combine(rootPath, filename);
 
                 File.Copy(sourceFile, destFile, false);
             }//文件名s
@@ -367,11 +364,9 @@ namespace Drive_S210
                 if (!File.Exists(@"C:\Siemens Drive\S210_Device_List.xlsx"))
                 {
                     string filename = "S210_Device_List.xlsx";//文件名s
-                    string sourcePath = tpDir;
-                    string targetPath = rtPath;
 
-                    string sourceFile = System.IO.Path.Combine(sourcePath, filename);
-                    string destFile = System.IO.Path.Combine(targetPath, filename);
+                    string sourceFile = System.IO.Path.Combine(tpDir, filename);
+                    string destFile = System.IO.Path.Combine(rtPath, filename);
 
                     File.Copy(sourceFile, destFile, false);
                 }
@@ -394,7 +389,7 @@ namespace Drive_S210
             catch (System.Exception ex1)
             {
                 tiaProject = null;
-                MessageBox.Show("项目无法创建的原因：" + @ex1.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+                MessageBox.Show("项目无法创建的原因：" + ex1.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
             }
 
         }
@@ -411,7 +406,7 @@ namespace Drive_S210
                 }
                 catch (System.Exception ex1)
                 {
-                    MessageBox.Show("项目无法打开的原因：" + @ex1.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+                    MessageBox.Show("项目无法打开的原因：" + ex1.Message, "提示", MessageBoxButtons.OK, MessageBoxIcon.None, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
 
                     return false;
                 }
@@ -434,15 +429,13 @@ namespace Drive_S210
             OleDbConnection myConn = null;
             try
             {
-                string strCon = null;
                 // Needs the ACE OLE DB 12.0 provider. The sheet is addressed as [sheetName$].
-                strCon = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=Excel 12.0";
+                string strCon = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=Excel 12.0";
 
                 myConn = new OleDbConnection(strCon);
                 myConn.Open();
                 string strCom = "select * from [" + sheetName + "$]";
-                OleDbDataAdapter adapter = null;
-                adapter = new OleDbDataAdapter(strCom, myConn);
+                OleDbDataAdapter adapter = new OleDbDataAdapter(strCom, myConn);
                 wb = new DataSet();
                 adapter.Fill(wb, sheetName);
                 myConn.Close();
@@ -464,7 +457,7 @@ namespace Drive_S210
         /// <param name="device">The drive device.</param>
         /// <param name="IPAddress">The IP address to set.</param>
         /// <returns>Always returns null.</returns>
-        private static Siemens.Engineering.HW.Subnet CreateDriveDeviceNetworkAtrribute(Siemens.Engineering.HW.Device device, string IPAddress, string Subnet)
+        private static Siemens.Engineering.HW.Subnet CreateDriveDeviceNetworkAttribute(Siemens.Engineering.HW.Device device, string IPAddress, string Subnet)
         {
 
             NetworkInterface networkInterface;
