@@ -97,38 +97,38 @@ namespace G120XA_Onebuttontuning
             // Row 8 selects the preset, and its raw text must be a plain integer. The same cell is
             // read again as k before the preset branches, so the row count chosen here matches the
             // branch taken.
-            int kind = Convert.ToInt32(dt.Rows[8][1].ToString());
+            int preset = Convert.ToInt32(dt.Rows[8][1].ToString());
             int count = 18;
             // The number of rows read is the highest row the chosen preset uses plus one. Presets
             // under 200 and preset 204 use rows 9 to 13 (14 rows), 200 and 201 reach row 16 (17
             // rows), and 202, 203 and 205 reach row 15 (16 rows). Any other value reads 18 rows,
             // and every cell read must parse as a number.
-            if (kind < 200 || kind == 204)
+            if (preset < 200 || preset == 204)
             {
                 count = 14;
             }
-            if (kind == 200 || kind == 201)
+            if (preset == 200 || preset == 201)
             {
                 count = 17;
             }
-            if (kind == 202 || kind == 203 || kind == 205)
+            if (preset == 202 || preset == 203 || preset == 205)
             {
                 count = 16;
             }
-            float[] array = new float[500];
+            float[] numbers = new float[500];
             for (int i = 0; i < count; i++)
             {
-                string temp = dt.Rows[i][1].ToString();
+                string cellText = dt.Rows[i][1].ToString();
                 // Only r, p, R, P and spaces are stripped before parsing, so any other letter
                 // makes float.Parse throw. float.Parse follows the current culture, so the decimal
                 // separator in the sheet must match it.
-                string temp1 = temp.Replace("r", "").Replace("p", "").Replace("R", "").Replace("P", "").Replace(" ", "");
-                array[i] = float.Parse(temp1);
+                string numberText = cellText.Replace("r", "").Replace("p", "").Replace("R", "").Replace("P", "").Replace(" ", "");
+                numbers[i] = float.Parse(numberText);
                 string strhex = "";
                 // BitConverter gives the float's bytes in machine order, which is little-endian on
                 // Windows. Reversing puts the most significant byte first, so 50 becomes
                 // "42480000" and 400 becomes "43C80000".
-                byte[] data = BitConverter.GetBytes(array[i]); Array.Reverse(data);
+                byte[] data = BitConverter.GetBytes(numbers[i]); Array.Reverse(data);
                 foreach (byte b in data)
                 {
                     strhex += Convert.ToString(b, 16).PadLeft(2, '0').ToUpper();
@@ -137,7 +137,7 @@ namespace G120XA_Onebuttontuning
                 // Keeps the raw cell text, prefix letters included. Rows 0, 7, 8 and 14 are later
                 // used as integers or pasted straight into frames, so those cells must hold plain
                 // digits.
-                parametervalueint[i] = temp;
+                parametervalueint[i] = cellText;
                 // Runs on every pass. Before row 7 is read the slot is null, which Convert.ToInt32
                 // turns into 0, so only passes from i = 7 onward leave a meaningful value. The
                 // mode must stay within 0 to 255 to remain two hex digits; for example, 20 becomes
@@ -1420,9 +1420,9 @@ namespace G120XA_Onebuttontuning
         /// on a match, moves the cursor up by one. Each new frame must therefore go into a slot
         /// above the last one confirmed, or a different frame gets resent and checked.
         /// </summary>
-        private bool Compare(string[] receviedata, string[] senddata)
+        private bool Compare(string[] requests, string[] replies)
         {
-            string kind1 = "123";
+            string valueReplyIds = "123";
             bool isOk = false, isok1 = false, isok2 = false;
             int count1 = 0;
             while (!isOk)
@@ -1437,7 +1437,7 @@ namespace G120XA_Onebuttontuning
                     // byte's second digit through byte 10. For these Substring calls not to throw,
                     // the rebuilt reply must be at least 32 characters long, which means 9 or more
                     // data bytes.
-                    if (kind1.Contains(sendback[compare].Substring(9, 1)))
+                    if (valueReplyIds.Contains(sendback[compare].Substring(9, 1)))
                     {
                         isok1 = true;
                     }//第一位bit不为多重问题                
@@ -1487,7 +1487,7 @@ namespace G120XA_Onebuttontuning
             bool result = false;
             int count1 = 0;
             bool isok1 = false, isok2 = false;
-            string kind1 = "123";
+            string valueReplyIds = "123";
             bool isOk = false;
             byte[] BufRec=new byte[18];
             string receive=null;
@@ -1498,7 +1498,7 @@ namespace G120XA_Onebuttontuning
                 sp1.Write(spWrite(cmd), 0, 20);
                 Thread.Sleep(100);
                 receive = spRead(BufRec);
-                if (kind1.Contains(receive.Substring(9, 1))) { isok1 = true; }
+                if (valueReplyIds.Contains(receive.Substring(9, 1))) { isok1 = true; }
                 // Only chars 10 to 13 are compared here: the second digit of byte 3, a space, and
                 // all of byte 4.
                 if (receive.Substring(10, 4).Equals(cmd.Substring(10, 4))) { isok2 = true; }
@@ -1508,9 +1508,8 @@ namespace G120XA_Onebuttontuning
             }
             if (isOk)
             {
-                string flag1 = "F6E73",flag2=null;
-                flag2 = receive.Substring(25, 1);
-                result = flag1.Contains(flag2);
+                string readyDigits = "F6E73";
+                result = readyDigits.Contains(receive.Substring(25, 1));
         }
             if (count1 >= 100)
             {
@@ -1531,9 +1530,9 @@ namespace G120XA_Onebuttontuning
             int count = 0;
             byte[] BufRec=new byte[20];
             string receive=null;
-            string kind = "89ABCDE";
-            string kind1 = "123";
-            string kind2 = null;
+            string faultDigits = "89ABCDE";
+            string valueReplyIds = "123";
+            string statusDigit = null;
             while (!isOk)
             {
                 string cmd = "021202108B8000000000000400000000000000";
@@ -1541,7 +1540,7 @@ namespace G120XA_Onebuttontuning
                 sp1.Write(spWrite(cmd1), 0, 20);
                 Thread.Sleep(100);
                 receive = spRead(BufRec);
-                if (kind1.Contains(receive.Substring(9, 1))) { isok1 = true; }
+                if (valueReplyIds.Contains(receive.Substring(9, 1))) { isok1 = true; }
                 if (cmd1.Substring(10, 4).Equals(receive.Substring(10, 4))) { isok2 = true; }
 
                 isOk = isok1 & isok2;
@@ -1552,8 +1551,8 @@ namespace G120XA_Onebuttontuning
                     return result;
                 }
             }            
-            kind2 = receive.Substring(25, 1);
-            if (kind.Contains(kind2))
+            statusDigit = receive.Substring(25, 1);
+            if (faultDigits.Contains(statusDigit))
             {
                 result = true;
             }
@@ -1571,10 +1570,10 @@ namespace G120XA_Onebuttontuning
             int count = 0;
             byte[] BufRec = new byte[20];
             string receive=null;
-            string kind3 = "45CD",kind4="CD";
-            string kind1 = "123";
-            string devicetype = ReadSheet1ofExcel(path).Rows[7][1].ToString();
-            string flag = null;
+            string doneDigits = "45CD",vectorDoneDigits="CD";
+            string valueReplyIds = "123";
+            string controlMode = ReadSheet1ofExcel(path).Rows[7][1].ToString();
+            string resultDigit = null;
             while (!isOk)
             {
                 string cmd = "02120217858000000000000400000000000000";
@@ -1582,7 +1581,7 @@ namespace G120XA_Onebuttontuning
                 sp1.Write(spWrite(cmd1), 0, 20);
                 Thread.Sleep(100);               
                 receive = spRead(BufRec);
-                if (kind1.Contains(receive.Substring(9, 1))) { isok1 = true; }
+                if (valueReplyIds.Contains(receive.Substring(9, 1))) { isok1 = true; }
                 if (receive.Substring(10, 4).Equals(cmd1.Substring(10, 4))) { isok2 = true; }
 
                 isOk = isok1 & isok2;
@@ -1593,15 +1592,15 @@ namespace G120XA_Onebuttontuning
                     return result;
                 }
             }
-            flag = receive.Substring(31, 1);
-            if (devicetype == "20")
+            resultDigit = receive.Substring(31, 1);
+            if (controlMode == "20")
             {
-                if (kind4.Contains(flag)) { isok3 = true; }
+                if (vectorDoneDigits.Contains(resultDigit)) { isok3 = true; }
                 isOk = isok3;
             }
             else
             {
-                if (kind3.Contains(flag)) { isok4 = true; }
+                if (doneDigits.Contains(resultDigit)) { isok4 = true; }
                 isOk = isok4;
             }
             result = isOk;
@@ -1617,11 +1616,11 @@ namespace G120XA_Onebuttontuning
             bool result = false;
             int count1 = 0;
             bool isok1 = false, isok2 = false;
-            string kind1 = "123"; bool isOk = false;
+            string valueReplyIds = "123"; bool isOk = false;
             byte[] BufRec = new byte[20];
             string receive=null;
             bool isok3 = false;
-            string kind2 = "1F";
+            string readyToPowerUp = "1F";
             while (!isOk)
             {
                 string p10_readystate = "02120210020000000000000400000000000000";
@@ -1629,9 +1628,9 @@ namespace G120XA_Onebuttontuning
                 sp1.Write(spWrite(cmd), 0, 20);
                 Thread.Sleep(100);
                 receive = spRead(BufRec);
-                if (kind1.Contains(receive.Substring(9, 1))) { isok1 = true; }//第一位bit不为多重问题
+                if (valueReplyIds.Contains(receive.Substring(9, 1))) { isok1 = true; }//第一位bit不为多重问题
                 if (receive.Substring(10, 4).Equals(cmd.Substring(10, 4))) { isok2 = true; }//相同
-                if (kind2.Contains(receive.Substring(24, 2))) {isok3= true;}//ready to power-up
+                if (readyToPowerUp.Contains(receive.Substring(24, 2))) {isok3= true;}//ready to power-up
 
 
                 isOk = isok1 & isok2 & isok3;
@@ -1655,7 +1654,7 @@ namespace G120XA_Onebuttontuning
         /// string, keeps retrying, or ends the process, so this returns true once any reply
         /// arrives. The reply's content is not checked.
         /// </summary>
-        private bool DataOK(string[] recevie, string[] send)
+        private bool DataOK(string[] requests, string[] replies)
         {
             bool dataok = false;
             //发送字节检查是否有回复，如果无回复，提示检查串口设定
@@ -1684,7 +1683,6 @@ namespace G120XA_Onebuttontuning
             sp1.ReadTimeout = 3000;
              string addrec = null;
                 string temp = null;
-                string back = null;
                 byte[] BufSeq = new byte[2];
 
                 int length;
@@ -1701,9 +1699,9 @@ namespace G120XA_Onebuttontuning
                         // still open. OK retries the two-byte read.
                         if (MessageBox.Show("检查数据线连接以及串口配置", "提示", MessageBoxButtons.OKCancel, MessageBoxIcon.Question) != DialogResult.OK) { Environment.Exit(0);}
                     }
-                    // Going through "X2" and back from base 16 leaves the byte's own value, 0 to
-                    // 255. A zero length makes the loop read the next two bytes.
-                    length = Convert.ToInt32(BufSeq[1].ToString("X2"), 16);
+                    // The length is the byte's own value, 0 to 255. A zero length makes the loop
+                    // read the next two bytes.
+                    length = BufSeq[1];
                 } while (length == 0);//读第1字节，得到数据长度
                 byte[] bufData = new byte[length];
                 try
@@ -1723,9 +1721,8 @@ namespace G120XA_Onebuttontuning
                 // The first received byte is not kept; "02" takes its place. The length byte is
                 // written in decimal, so 18 data bytes show as "18". Only lengths from 10 to 99
                 // take exactly the two characters that the later Substring offsets assume.
-                addrec = "02" + BufSeq[1].ToString() + temp.ToString();
-            back = string.Join(" ", Regex.Matches(addrec, "..").Cast<Match>().ToList());
-            return back;                
+                addrec = "02" + BufSeq[1].ToString() + temp;
+            return string.Join(" ", Regex.Matches(addrec, "..").Cast<Match>().ToList());
         }
 
     }

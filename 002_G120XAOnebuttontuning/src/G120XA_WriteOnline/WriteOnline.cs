@@ -102,8 +102,8 @@ namespace G120XA_WriteOnline
       }
       // Compare_Online starts its search at slot 0, so it is reset before each read.
       compare = 0;
-      string c = ParametercomboBox2.Text;
-      switch (c)
+      string parameter = ParametercomboBox2.Text;
+      switch (parameter)
       {
         case "P0640":
           // A read request carries no value; bytes 7..10 are zero.
@@ -418,9 +418,9 @@ namespace G120XA_WriteOnline
     }
 
     //比较发送与接收的第三阶段，剩下的参数状态字部分
-    private bool Compare(string[] receviedata, string[] senddata)
+    private bool Compare(string[] requests, string[] replies)
     {
-      string errornum = "123";
+      string valueReplyIds = "123";
       bool exit = false;
       bool statusOK = false;
       bool parameterOK = false;
@@ -435,7 +435,7 @@ namespace G120XA_WriteOnline
           Thread.Sleep(100);
           sendback[compare] = spRead(this.rectemp);
 
-          if (errornum.Contains(sendback[compare].Substring(9, 1)))
+          if (valueReplyIds.Contains(sendback[compare].Substring(9, 1)))
           {
             statusOK = true;
           }
@@ -476,10 +476,10 @@ namespace G120XA_WriteOnline
       int counter = 0;
       bool statusOK = false;
       bool parameterOK = false;
-      string errornum = "123";
+      string valueReplyIds = "123";
       bool exit = false;
       byte[] rectemp = new byte[18];
-      string send = null;
+      string reply = null;
 
       // At most 100 requests, so that a drive that never answers as expected cannot hold the
       // window; the check after the loop then reports it.
@@ -487,20 +487,20 @@ namespace G120XA_WriteOnline
       {
         //读状态字的指令；未经过保存
         string readstate = "02120213830000000000000400000000000000";
-        string result1 = string.Join(" ", Regex.Matches(readstate, "..").Cast<Match>().ToList());
-        sp1.Write(spWrite(result1), 0, 20);
+        string request = string.Join(" ", Regex.Matches(readstate, "..").Cast<Match>().ToList());
+        sp1.Write(spWrite(request), 0, 20);
         Thread.Sleep(100);
-        send = spRead(rectemp);   //因为要获取读到的状态字，所以这里用send返回读取到的值
+        reply = spRead(rectemp);   //因为要获取读到的状态字，所以这里用reply返回读取到的值
 
         //获取接收到的状态字判断是否经过保存
-        string readtemp = send.Substring(9, 1);
-        if (errornum.Contains(readtemp))
+        string readtemp = reply.Substring(9, 1);
+        if (valueReplyIds.Contains(readtemp))
         {
           statusOK = true;
         }
         //比较读写包的头部
-        string a = send.Substring(10, 4);
-        string b = result1.Substring(10, 4);
+        string a = reply.Substring(10, 4);
+        string b = request.Substring(10, 4);
         if (a.Equals(b))
         {
           parameterOK = true;
@@ -510,11 +510,11 @@ namespace G120XA_WriteOnline
       }
       if (exit)
       {
-        string dif = "F6E73";
+        string readyDigits = "F6E73";
         // Index 25 is the low nibble of reply byte 8; readiness is taken from that nibble being
         // one of F, 6, E, 7 or 3.
-        string ready = send.Substring(25, 1);
-        deviceReady = dif.Contains(ready);
+        string ready = reply.Substring(25, 1);
+        deviceReady = readyDigits.Contains(ready);
       }
 
       if (counter >= 100)
@@ -534,28 +534,28 @@ namespace G120XA_WriteOnline
       int counter = 0;
 
       byte[] rectemp = new byte[20];
-      string send = null;
+      string reply = null;
 
       {
         string nofault = "89ABCDE";
-        string errornum = "123";
-        string binary = null;
+        string valueReplyIds = "123";
+        string statusDigit = null;
 
         while (exit == false && counter < 100)
         {
           string readfault = "021202108B8000000000000400000000000000";
-          string result = string.Join(" ", Regex.Matches(readfault, "..").Cast<Match>().ToList());
-          sp1.Write(spWrite(result), 0, 20);
+          string request = string.Join(" ", Regex.Matches(readfault, "..").Cast<Match>().ToList());
+          sp1.Write(spWrite(request), 0, 20);
           Thread.Sleep(100);
-          send = spRead(rectemp);
+          reply = spRead(rectemp);
 
-          string readtemp = send.Substring(9, 1);
-          if (errornum.Contains(readtemp))
+          string readtemp = reply.Substring(9, 1);
+          if (valueReplyIds.Contains(readtemp))
           {
             statusOK = true;
           }
 
-          if (result.Substring(10, 4).Equals(send.Substring(10, 4)))
+          if (request.Substring(10, 4).Equals(reply.Substring(10, 4)))
           {
             parameterOK = true;
           }
@@ -563,9 +563,9 @@ namespace G120XA_WriteOnline
           counter++;
         }
         // Index 25 is the low nibble of reply byte 8; any of 8..E counts as no fault.
-        binary = send.Substring(25, 1);
+        statusDigit = reply.Substring(25, 1);
         {
-          if (nofault.Contains(binary))
+          if (nofault.Contains(statusDigit))
           {
             noFault = true;
           }
@@ -582,41 +582,41 @@ namespace G120XA_WriteOnline
     //优化到固定状态
     private bool Optimize()
     {
-      bool WITA0 = false;
-      bool State1 = false;
-      bool NotSf522 = false;
+      bool optimized = false;
+      bool done = false;
+      bool vectorDone = false;
 
       bool exit = false;
       bool statusOK = false;
       bool parameterOK = false;
       int counter = 0;
       byte[] rectemp = new byte[20];
-      string send = null;
+      string reply = null;
 
-      string status1 = "4";
-      string statusNotSf522 = "C";
-      string errornum = "123";
+      string doneDigit = "4";
+      string vectorDoneDigit = "C";
+      string valueReplyIds = "123";
 
       // Rows[7] is the eighth data row. With the provider's default header setting, the first
       // sheet row becomes column names. The cell is compared as text.
-      String sheet1Id = ReadSheet1ofExcel(this.path).Rows[7][1].ToString();
-      string optimize = null;
+      String controlMode = ReadSheet1ofExcel(this.path).Rows[7][1].ToString();
+      string resultDigit = null;
       {
         //读取下一个执行码状态的指令
         while (exit == false && counter < 100)
         {
           string readstate = "02120217858000000000000400000000000000";
-          string result = string.Join(" ", Regex.Matches(readstate, "..").Cast<Match>().ToList());
-          sp1.Write(spWrite(result), 0, 20);
+          string request = string.Join(" ", Regex.Matches(readstate, "..").Cast<Match>().ToList());
+          sp1.Write(spWrite(request), 0, 20);
           Thread.Sleep(100);
-          send = spRead(rectemp);
+          reply = spRead(rectemp);
 
-          string readtemp = send.Substring(9, 1);
-          if (errornum.Contains(readtemp))
+          string readtemp = reply.Substring(9, 1);
+          if (valueReplyIds.Contains(readtemp))
           {
             statusOK = true;
           }
-          if (send.Substring(10, 4).Equals(result.Substring(10, 4)))
+          if (reply.Substring(10, 4).Equals(request.Substring(10, 4)))
           {
             parameterOK = true;
           }
@@ -628,33 +628,33 @@ namespace G120XA_WriteOnline
         if (counter >= 100)
         {
           MessageBox.Show("装置优化失败");
-          return WITA0;
+          return optimized;
         }
 
         // Index 31 is the low nibble of reply byte 10. Which value counts as done depends on the
         // sheet cell: C when it reads "20", otherwise 4.
-        optimize = send.Substring(31, 1);
-        if (sheet1Id == "20")
+        resultDigit = reply.Substring(31, 1);
+        if (controlMode == "20")
         {
-          if (statusNotSf522.Contains(optimize))
+          if (vectorDoneDigit.Contains(resultDigit))
           {
-            NotSf522 = true;
+            vectorDone = true;
           }
-          exit = NotSf522;
+          exit = vectorDone;
         }
         else
         {
           {
-            if (status1.Contains(optimize))
+            if (doneDigit.Contains(resultDigit))
             {
-              State1 = true;
+              done = true;
             }
-            exit = State1;
+            exit = done;
           }
         }
-        WITA0 = exit;
+        optimized = exit;
       }
-      return WITA0;
+      return optimized;
     }
 
     private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
@@ -681,7 +681,7 @@ namespace G120XA_WriteOnline
       }
       // Each handler is taken off before it is added, so each click leaves it subscribed exactly
       // once, whether or not a parameter is already selected. Handlers run in subscription order,
-      // so pressing the change button runs button3_Click first and then reads the parameter back
+      // so pressing the change button runs changeButton_Click first and then reads the parameter back
       // into label1.
       ParametercomboBox2.SelectedIndexChanged -= new EventHandler(combobox_SelectedIndexChanged);
       ParametercomboBox2.SelectedIndexChanged += new EventHandler(combobox_SelectedIndexChanged);
@@ -728,26 +728,26 @@ namespace G120XA_WriteOnline
     }
 
     //看数据是否接收
-    private bool DataOK(string[] recevie, string[] send)
+    private bool DataOK(string[] requests, string[] replies)
     {
-      bool sendback = false;
+      bool dataok = false;
       sp1.Write(spWrite(result[199]), 0, 20);
       // Every exchange runs on the UI thread, so the window does not repaint during this
       // one-second wait or during any retry loop.
       Thread.Sleep(1000);
-      this.sendback[199] = spRead(this.rectemp);
+      sendback[199] = spRead(this.rectemp);
       // A 20-byte reply whose bytes after the length are all zero, as spRead returns it: 02, the
       // length 0x12 as "18", then 18 zero bytes.
       string zero = "02 18 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00";
-      if (this.sendback[199] == null || this.sendback[199] == zero)
+      if (sendback[199] == null || sendback[199] == zero)
       {
-        sendback = false;
+        dataok = false;
       }
       else
       {
-        sendback = true;
+        dataok = true;
       }
-      return sendback;
+      return dataok;
     }
 
     //读取做修改操作的数据包
@@ -774,9 +774,9 @@ namespace G120XA_WriteOnline
         }
       }
 
-      // This is simply the byte's value (0..255); 0x12 gives 18 data bytes after the two header
-      // bytes, 20 in all.
-      int lenb = Convert.ToInt32((rcvBuffer2[1]).ToString("X2"), 16);
+      // The byte's value (0..255); 0x12 gives 18 data bytes after the two header bytes, 20 in
+      // all.
+      int lenb = rcvBuffer2[1];
       if (lenb == 0) return spRead(receive);
 
       byte[] rcvBufferB = new byte[lenb];
@@ -798,7 +798,7 @@ namespace G120XA_WriteOnline
       // The first byte is always written back as 02, whatever arrived, and the length byte goes in
       // as decimal text, so 0x12 appears as "18". Callers' offsets stay right only while that text
       // is two characters (lengths 10 to 99). In the result, byte n sits at index 3n.
-      mdata = "02" + rcvBuffer2[1].ToString() + data.ToString();
+      mdata = "02" + rcvBuffer2[1].ToString() + data;
       return string.Join(" ", Regex.Matches(mdata, "..").Cast<Match>().ToList());
     }
 
@@ -819,9 +819,9 @@ namespace G120XA_WriteOnline
       return f.ToString("f3");
     }
 
-    private bool Compare_Online(string[] receviedata, string[] senddata, int num)
+    private bool Compare_Online(string[] requests, string[] replies, int num)
     {
-      string errornum = "123";
+      string valueReplyIds = "123";
       bool exit1 = false;
       bool statusOK = false;
       bool parameterOK = false;
@@ -840,7 +840,7 @@ namespace G120XA_WriteOnline
 
           // Index 9 is the high nibble of reply byte 3. It must be 1, 2 or 3 for the status check
           // to pass.
-          if (errornum.Contains(sendback[compare].Substring(9, 1)))
+          if (valueReplyIds.Contains(sendback[compare].Substring(9, 1)))
           {
             statusOK = true;
           }
@@ -878,9 +878,9 @@ namespace G120XA_WriteOnline
     }
 
     //比较发送与接收的第三阶段，剩下的参数状态字部分
-    private bool Compare_WriteOnline(string receviedata, string senddata)
+    private bool Compare_WriteOnline(string request, string reply)
     {
-      string errornum = "123";
+      string valueReplyIds = "123";
       bool exit1 = false;
       bool statusOK = false;
       bool parameterOK = false;
@@ -888,15 +888,15 @@ namespace G120XA_WriteOnline
 
       while (exit1 == false)
       {
-        if (receviedata != null)
+        if (request != null)
         {
-          sp1.Write(spWrite(receviedata), 0, 20);
+          sp1.Write(spWrite(request), 0, 20);
           Thread.Sleep(100);
           // The reply is kept only in this local parameter; the caller's sendback slot is left
           // unchanged.
-          senddata = spRead(this.rectemp);
+          reply = spRead(this.rectemp);
 
-          if (errornum.Contains(senddata.Substring(9, 1)))
+          if (valueReplyIds.Contains(reply.Substring(9, 1)))
           {
             statusOK = true;
           }
@@ -904,8 +904,8 @@ namespace G120XA_WriteOnline
           // Characters 10..31 run from the low nibble of byte 3 through byte 10. This takes in the
           // parameter number and the four value bytes, so the reply must echo the written value
           // exactly.
-          string a = senddata.Substring(10, 22);
-          string b = receviedata.Substring(10, 22);
+          string a = reply.Substring(10, 22);
+          string b = request.Substring(10, 22);
           if (a.Equals(b))
           {
             parameterOK = true;
@@ -940,7 +940,7 @@ namespace G120XA_WriteOnline
     {
     }
 
-    private void button3_Click(object sender, EventArgs e)
+    private void changeButton_Click(object sender, EventArgs e)
     {
       if (ParametercomboBox2.Text == "")
       {
@@ -954,15 +954,15 @@ namespace G120XA_WriteOnline
         return;
       }
       compare1 = 20;
-      string dataLen3 = null;
-      string Parameter, a;
+      string valueHex = null;
+      string Parameter;
       try
       {
         //获取修改的参数
-        float A = float.Parse(textBox1.Text.ToString().Replace("r", "").Replace("p", ""
+        float value = float.Parse(textBox1.Text.Replace("r", "").Replace("p", ""
         ).Replace("R", "").Replace("P", "").Replace(" ", ""));
-        a = "";
-        byte[] bb = BitConverter.GetBytes(A);
+        valueHex = "";
+        byte[] bb = BitConverter.GetBytes(value);
         // Reversed to most-significant-first, matching what ReadOnline expects back. Example: 50
         // gives 42480000 and 1.5 gives 3FC00000.
         Array.Reverse(bb);
@@ -971,10 +971,8 @@ namespace G120XA_WriteOnline
         {
           // Padding to two digits keeps the value at exactly 8 hex characters, so the frame stays
           // 38 characters (19 bytes).
-          a += Convert.ToString(b, 16).PadLeft(2, '0').ToUpper();
+          valueHex += Convert.ToString(b, 16).PadLeft(2, '0').ToUpper();
         };
-
-        dataLen3 = a;
       }
       catch
       {
@@ -988,7 +986,7 @@ namespace G120XA_WriteOnline
         case "P0640":
           // A write frame differs from the read frame for the same parameter only in byte 3 (12
           // becomes 32, 13 becomes 33, and so on) and in the value placed in bytes 7..10.
-          string P0640_1 = "02120232800000" + dataLen3 + "0400000000000000";
+          string P0640_1 = "02120232800000" + valueHex + "0400000000000000";
           result[21] = string.Join(" ", Regex.Matches(P0640_1, "..").Cast<Match>().ToList());
           sp1.Write(spWrite(result[21]), 0, 20);
           if (Compare_WriteOnline(result[21], sendback[21]))
@@ -1003,7 +1001,7 @@ namespace G120XA_WriteOnline
           break;
 
         case "P1001":
-          string P1001_1 = "02120233E90000" + dataLen3 + "0400000000000000";
+          string P1001_1 = "02120233E90000" + valueHex + "0400000000000000";
           result[22] = string.Join(" ", Regex.Matches(P1001_1, "..").Cast<Match>().ToList());
           sp1.Write(spWrite(result[22]), 0, 20);
           if (Compare_WriteOnline(result[22], sendback[22]))
@@ -1018,7 +1016,7 @@ namespace G120XA_WriteOnline
           break;
 
         case "P1058":
-          string P1058_1 = "02120234220000" + dataLen3 + "0400000000000000";
+          string P1058_1 = "02120234220000" + valueHex + "0400000000000000";
           result[23] = string.Join(" ", Regex.Matches(P1058_1, "..").Cast<Match>().ToList());
           sp1.Write(spWrite(result[23]), 0, 20);
           if (Compare_WriteOnline(result[23], sendback[23]))
@@ -1033,7 +1031,7 @@ namespace G120XA_WriteOnline
           break;
 
         case "P1080":
-          string P1080_1 = "02120234380000" + dataLen3 + "0400000000000000";
+          string P1080_1 = "02120234380000" + valueHex + "0400000000000000";
           result[24] = string.Join(" ", Regex.Matches(P1080_1, "..").Cast<Match>().ToList());
           sp1.Write(spWrite(result[24]), 0, 20);
           if (Compare_WriteOnline(result[24], sendback[24]))
@@ -1048,7 +1046,7 @@ namespace G120XA_WriteOnline
           break;
 
         case "P1082":
-          string P1082_1 = "021202343A0000" + dataLen3 + "0400000000000000";
+          string P1082_1 = "021202343A0000" + valueHex + "0400000000000000";
           result[25] = string.Join(" ", Regex.Matches(P1082_1, "..").Cast<Match>().ToList());
           sp1.Write(spWrite(result[25]), 0, 20);
           if (Compare_WriteOnline(result[25], sendback[25]))
@@ -1063,7 +1061,7 @@ namespace G120XA_WriteOnline
           break;
 
         case "P1120":
-          string P1120_1 = "02120234600000" + dataLen3 + "0400000000000000";
+          string P1120_1 = "02120234600000" + valueHex + "0400000000000000";
           result[26] = string.Join(" ", Regex.Matches(P1120_1, "..").Cast<Match>().ToList());
           sp1.Write(spWrite(result[26]), 0, 20);
           if (Compare_WriteOnline(result[26], sendback[26]))
@@ -1078,7 +1076,7 @@ namespace G120XA_WriteOnline
           break;
 
         case "P1121":
-          string P1121_1 = "02120234610000" + dataLen3 + "0400000000000000";
+          string P1121_1 = "02120234610000" + valueHex + "0400000000000000";
           result[27] = string.Join(" ", Regex.Matches(P1121_1, "..").Cast<Match>().ToList());
           sp1.Write(spWrite(result[27]), 0, 20);
           if (Compare_WriteOnline(result[27], sendback[27]))
@@ -1093,7 +1091,7 @@ namespace G120XA_WriteOnline
           break;
 
         case "P1310":
-          string P1310_1 = "021202351E0000" + dataLen3 + "0400000000000000";
+          string P1310_1 = "021202351E0000" + valueHex + "0400000000000000";
           result[28] = string.Join(" ", Regex.Matches(P1310_1, "..").Cast<Match>().ToList());
           sp1.Write(spWrite(result[28]), 0, 20);
           if (Compare_WriteOnline(result[28], sendback[28]))
@@ -1108,7 +1106,7 @@ namespace G120XA_WriteOnline
           break;
 
         case "P1311":
-          string P1311_1 = "021202351F0000" + dataLen3 + "0400000000000000";
+          string P1311_1 = "021202351F0000" + valueHex + "0400000000000000";
           result[29] = string.Join(" ", Regex.Matches(P1311_1, "..").Cast<Match>().ToList());
           sp1.Write(spWrite(result[29]), 0, 20);
           if (Compare_WriteOnline(result[29], sendback[29]))
@@ -1123,7 +1121,7 @@ namespace G120XA_WriteOnline
           break;
 
         case "P1312":
-          string P1312_1 = "02120235200000" + dataLen3 + "0400000000000000";
+          string P1312_1 = "02120235200000" + valueHex + "0400000000000000";
           result[30] = string.Join(" ", Regex.Matches(P1312_1, "..").Cast<Match>().ToList());
           sp1.Write(spWrite(result[30]), 0, 20);
           if (Compare_WriteOnline(result[30], sendback[30]))
@@ -1138,7 +1136,7 @@ namespace G120XA_WriteOnline
           break;
 
         case "P1470":
-          string P1470_1 = "02120235BE0000" + dataLen3 + "0400000000000000";
+          string P1470_1 = "02120235BE0000" + valueHex + "0400000000000000";
           result[31] = string.Join(" ", Regex.Matches(P1470_1, "..").Cast<Match>().ToList());
           sp1.Write(spWrite(result[31]), 0, 20);
           if (Compare_WriteOnline(result[31], sendback[31]))
@@ -1153,7 +1151,7 @@ namespace G120XA_WriteOnline
           break;
 
         case "P1472":
-          string P1472_1 = "02120235C00000" + dataLen3 + "0400000000000000";
+          string P1472_1 = "02120235C00000" + valueHex + "0400000000000000";
           result[32] = string.Join(" ", Regex.Matches(P1472_1, "..").Cast<Match>().ToList());
           sp1.Write(spWrite(result[32]), 0, 20);
           if (Compare_WriteOnline(result[32], sendback[32]))
@@ -1168,7 +1166,7 @@ namespace G120XA_WriteOnline
           break;
 
         case "P2000":
-          string P2000_1 = "02120230008000" + dataLen3 + "0400000000000000";
+          string P2000_1 = "02120230008000" + valueHex + "0400000000000000";
           result[33] = string.Join(" ", Regex.Matches(P2000_1, "..").Cast<Match>().ToList());
           sp1.Write(spWrite(result[33]), 0, 20);
           if (Compare_WriteOnline(result[33], sendback[33]))
@@ -1183,7 +1181,7 @@ namespace G120XA_WriteOnline
           break;
 
         case "P2201":
-          string P2201_1 = "02120230C98000" + dataLen3 + "0400000000000000";
+          string P2201_1 = "02120230C98000" + valueHex + "0400000000000000";
           result[34] = string.Join(" ", Regex.Matches(P2201_1, "..").Cast<Match>().ToList());
           sp1.Write(spWrite(result[34]), 0, 20);
           if (Compare_WriteOnline(result[34], sendback[34]))
@@ -1198,7 +1196,7 @@ namespace G120XA_WriteOnline
           break;
 
         case "P2280":
-          string P2280_1 = "02120231188000" + dataLen3 + "0400000000000000";
+          string P2280_1 = "02120231188000" + valueHex + "0400000000000000";
           result[35] = string.Join(" ", Regex.Matches(P2280_1, "..").Cast<Match>().ToList());
           sp1.Write(spWrite(result[35]), 0, 20);
           if (Compare_WriteOnline(result[35], sendback[35]))
@@ -1213,7 +1211,7 @@ namespace G120XA_WriteOnline
           break;
 
         case "P2285":
-          string P2285_1 = "021202311D8000" + dataLen3 + "0400000000000000";
+          string P2285_1 = "021202311D8000" + valueHex + "0400000000000000";
           result[36] = string.Join(" ", Regex.Matches(P2285_1, "..").Cast<Match>().ToList());
           sp1.Write(spWrite(result[36]), 0, 20);
           if (Compare_WriteOnline(result[36], sendback[36]))
@@ -1353,7 +1351,7 @@ namespace G120XA_WriteOnline
       this.changeButton.TabIndex = 10;
       this.changeButton.Text = "修改";
       this.changeButton.UseVisualStyleBackColor = true;
-      this.changeButton.Click += new System.EventHandler(this.button3_Click);
+      this.changeButton.Click += new System.EventHandler(this.changeButton_Click);
       // 
       // ParametercomboBox2
       // 
