@@ -50,9 +50,8 @@ namespace G120XAPN_Onebuttontuning
                 return;
             }            
 
-            int r=1;
             // Returns 0 on success. Any other code stops the run before anything is written.
-            r = G120XA.ConnectTo(G120XAIP, 0, 0); //变频器IP，机架号，槽号
+            int r = G120XA.ConnectTo(G120XAIP, 0, 0); //变频器IP，机架号，槽号
             if (r == 0)
             {
                 WriteLog("成功建立与G120XA变频器的通讯");
@@ -104,16 +103,16 @@ namespace G120XAPN_Onebuttontuning
                     WriteInverterSingleParameterbyS7("1300", "I16", 0, ControlMode, 2); // P1300
                 WriteInverterSingleParameterbyS7("3900", "I16", 0, "3", 2);
 
-                string P10value12 = p10value();
-                DateTime _t1 = DateTime.Now;
+                string p10 = p10value();
+                DateTime start = DateTime.Now;
                 // Polls P10 with no pause until it reads "0". After 10 s the loop gives up silently
                 // and identification still starts.
-                while (P10value12 != "0") //等待变为0
+                while (p10 != "0") //等待变为0
                 {
-                    DateTime _t2 = DateTime.Now;
-                    P10value12 = p10value();
-                    TimeSpan _t3 = _t2 - _t1;
-                    if (_t3.TotalSeconds > 10)
+                    DateTime now = DateTime.Now;
+                    p10 = p10value();
+                    TimeSpan waited = now - start;
+                    if (waited.TotalSeconds > 10)
                     {
                         break;
                     }
@@ -483,20 +482,18 @@ namespace G120XAPN_Onebuttontuning
             System.Data.OleDb.OleDbConnection conn = null;
             try
             {
-                string connstring = null;
                 // Needs the ACE OLE DB provider on the machine. Any failure shows a message and
                 // returns null.
-                connstring = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=Excel 12.0";
+                string connstring = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + filePath + ";Extended Properties=Excel 12.0";
                 conn = new System.Data.OleDb.OleDbConnection(connstring);
                 conn.Open();
 
                 // OLE DB addresses a worksheet as "name$" in brackets.
-                string sql_F = "select * from [" + sheetName + "$]";
-                System.Data.OleDb.OleDbDataAdapter myCommand = null;
-                myCommand = new System.Data.OleDb.OleDbDataAdapter(sql_F, conn);
+                string sql = "select * from [" + sheetName + "$]";
+                System.Data.OleDb.OleDbDataAdapter adapter = new System.Data.OleDb.OleDbDataAdapter(sql, conn);
 
                 ds = new DataSet();
-                myCommand.Fill(ds, sheetName);
+                adapter.Fill(ds, sheetName);
 
                 conn.Close();
             }
@@ -633,8 +630,6 @@ namespace G120XAPN_Onebuttontuning
 
         private void StartInverter() //启动驱动
         {
-            string[] parameter = new string[4] { "795", "796", "840", "796" };
-            string[] Value = new string[4] { "65536", "0", "47381504", "65536" };
             // P840 is set before the control word, and P796 is written 0 and then 1 with 500 ms
             // between. This gives P796 a 0-to-1 change even if it was already 1.
             WriteInverterSingleParameterbyS7("840", "U32", 0, "47381504", 2);//内部控制字
@@ -671,8 +666,8 @@ namespace G120XAPN_Onebuttontuning
 
         public string p10value()
         {
-            string[] IdleStatus = ReadInverterSingleParameterwithIndexbyS7("10", "I16", 0, 2);
-            return IdleStatus[0];
+            string[] p10 = ReadInverterSingleParameterwithIndexbyS7("10", "I16", 0, 2);
+            return p10[0];
         }
 
         /// <summary>
@@ -754,8 +749,6 @@ namespace G120XAPN_Onebuttontuning
             int r;
             byte[] PAR = new byte[2];
             byte[] data = new byte[4];
-            byte[] BackData = new byte[4];
-            string[] parameter = new string[] { "0", "1", "4" };
             int parameterNo1;
             // The type string must be exactly U16, I16, I32, U32 or Float. Anything else leaves
             // data as four zero bytes.
@@ -836,13 +829,13 @@ namespace G120XAPN_Onebuttontuning
         public string BicoToString(int DriveObjectNo, int BICO_Para, int BICO_index)
         {
             string BICO_String = null;
-            string S1 = Convert.ToString(BICO_Para, 2);
-            S1 = S1.PadLeft(16, '0');
-            string S2 = Convert.ToString(DriveObjectNo, 2);
-            S2 = S2.PadLeft(6, '0');
-            string S3 = Convert.ToString(BICO_index, 2);
-            S3 = S3.PadLeft(10, '0');
-            BICO_String = (Convert.ToUInt32((S1 + S2 + S3), 2)).ToString();
+            string parameterBits = Convert.ToString(BICO_Para, 2);
+            parameterBits = parameterBits.PadLeft(16, '0');
+            string objectBits = Convert.ToString(DriveObjectNo, 2);
+            objectBits = objectBits.PadLeft(6, '0');
+            string indexBits = Convert.ToString(BICO_index, 2);
+            indexBits = indexBits.PadLeft(10, '0');
+            BICO_String = Convert.ToUInt32(parameterBits + objectBits + indexBits, 2).ToString();
             return BICO_String;
         }
         public void WriteLog(string msg)
@@ -862,10 +855,10 @@ namespace G120XAPN_Onebuttontuning
 
                 try
                 {
-                    string sendMessage = "消息：" + msg + "\n";
-                    sendMessage = sendMessage + "时间：" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\n";
-                    sendMessage = sendMessage + "**************************************************" + "\n";
-                    File.AppendAllText(path, sendMessage);
+                    string entry = "消息：" + msg + "\n";
+                    entry = entry + "时间：" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\n";
+                    entry = entry + "**************************************************" + "\n";
+                    File.AppendAllText(path, entry);
                 }
                 catch (IOException)
                 {

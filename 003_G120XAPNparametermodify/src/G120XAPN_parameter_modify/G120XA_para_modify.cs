@@ -295,7 +295,7 @@ namespace G120XAPN_parameter_modify
             int Result;
             // Entries that are not filled, or whose read failed, stay null. Callers use only
             // element 0. There is an entry for each index up to parameterIndex, at least 16.
-            string[] strArry = new string[Math.Max(16, parameterIndex + 1)];
+            string[] strArray = new string[Math.Max(16, parameterIndex + 1)];
 
             byte[][] tagData = new byte[Math.Max(16, parameterIndex + 1)][];
             byte[] tag = new byte[4];
@@ -311,7 +311,7 @@ namespace G120XAPN_parameter_modify
                 // (bytes). The block number is the parameter number, the offset is ObjectNO * 1024
                 // + parameterIndex, and the length is 4 bytes. For object 2 and index 3 the offset
                 // is 2051.
-                multiVars.Add(0x84, 2, parameterNumber, ObjectNO * 1024 + parameterIndex, 4, ref tagData[i]);
+                multiVars.Add(S7Consts.S7AreaDB, 2, parameterNumber, ObjectNO * 1024 + parameterIndex, 4, ref tagData[i]);
             }
             Result = multiVars.Read();
             // Only the first item's result decides whether any value is decoded.
@@ -330,27 +330,27 @@ namespace G120XAPN_parameter_modify
 
                     if (parameterDataType == "I16")
                     {
-                        Int16 tag_short = System.BitConverter.ToInt16(tag, 0);
-                        strArry[i] = tag_short.ToString();
+                        Int16 value = System.BitConverter.ToInt16(tag, 0);
+                        strArray[i] = value.ToString();
                     }
 
                     if (parameterDataType == "U16")
                     {
-                        UInt16 tag_short = System.BitConverter.ToUInt16(tag, 0);
-                        strArry[i] = tag_short.ToString();
+                        UInt16 value = System.BitConverter.ToUInt16(tag, 0);
+                        strArray[i] = value.ToString();
                     }
 
 
                     if (parameterDataType == "I32")
                     {
-                        int tag_short = System.BitConverter.ToInt32(tag, 0);
-                        strArry[i] = tag_short.ToString();
+                        int value = System.BitConverter.ToInt32(tag, 0);
+                        strArray[i] = value.ToString();
                     }
 
                     if (parameterDataType == "U32")
                     {
-                        UInt32 tag_short = System.BitConverter.ToUInt32(tag, 0);
-                        strArry[i] = tag_short.ToString();
+                        UInt32 value = System.BitConverter.ToUInt32(tag, 0);
+                        strArray[i] = value.ToString();
                     }
 
 
@@ -359,27 +359,27 @@ namespace G120XAPN_parameter_modify
                     {
                         // Widening the float to double prints its full binary value, so 0.1f shows
                         // as 0.100000001490116. The cyclic display rounds it to three decimals.
-                        double tag_float = System.BitConverter.ToSingle(tag, 0);
-                        strArry[i] = tag_float.ToString();
+                        double value = System.BitConverter.ToSingle(tag, 0);
+                        strArray[i] = value.ToString();
                     }
                 }
             }
 
-            return strArry;
+            return strArray;
         }
 
         private void WriteInverterSingleParameterbyS7(string parameterNo, string parameterDataType, int parameterIndex, string ParametersValue, int ObjectNO)
         {
             IsWriteSuccess = false;
             int Result, parameterNumber;
-            byte[] tag_short = new byte[2];
+            byte[] valueBytes = new byte[2];
             byte[] tag = new byte[4];
 
             if (parameterDataType == "U16")
             {
-                tag_short = System.BitConverter.GetBytes(Convert.ToUInt16(ParametersValue));
-                tag[0] = tag_short[0];
-                tag[1] = tag_short[1];
+                valueBytes = System.BitConverter.GetBytes(Convert.ToUInt16(ParametersValue));
+                tag[0] = valueBytes[0];
+                tag[1] = valueBytes[1];
                 tag[2] = 0;
                 tag[3] = 0;
                 // Places the 16-bit value in the low half of a big-endian 4-byte word, as the read
@@ -391,43 +391,43 @@ namespace G120XAPN_parameter_modify
 
             if (parameterDataType == "I16")
             {
-                tag_short = System.BitConverter.GetBytes(Convert.ToInt16(ParametersValue));
+                valueBytes = System.BitConverter.GetBytes(Convert.ToInt16(ParametersValue));
                 tag[0] = 0;
                 tag[1] = 0;
-                tag[2] = tag_short[1];
+                tag[2] = valueBytes[1];
                 // Same big-endian layout as U16, with the two bytes swapped directly instead of
                 // through Array.Reverse.
-                tag[3] = tag_short[0];
+                tag[3] = valueBytes[0];
             }
 
             if (parameterDataType == "I32")
             {
-                tag_short = System.BitConverter.GetBytes(Convert.ToInt32(ParametersValue));
+                valueBytes = System.BitConverter.GetBytes(Convert.ToInt32(ParametersValue));
                 // A full 32-bit value is sent big-endian by writing GetBytes' little-endian bytes
                 // in reverse order.
-                tag[0] = tag_short[3];
-                tag[1] = tag_short[2];
-                tag[2] = tag_short[1];
-                tag[3] = tag_short[0];
+                tag[0] = valueBytes[3];
+                tag[1] = valueBytes[2];
+                tag[2] = valueBytes[1];
+                tag[3] = valueBytes[0];
             }
 
             if (parameterDataType == "Float")
             {
 
-                tag_short = System.BitConverter.GetBytes(Convert.ToSingle(ParametersValue));
-                tag[0] = tag_short[3];
-                tag[1] = tag_short[2];
-                tag[2] = tag_short[1];
-                tag[3] = tag_short[0];
+                valueBytes = System.BitConverter.GetBytes(Convert.ToSingle(ParametersValue));
+                tag[0] = valueBytes[3];
+                tag[1] = valueBytes[2];
+                tag[2] = valueBytes[1];
+                tag[3] = valueBytes[0];
             }
 
             if (parameterDataType == "U32")
             {
-                tag_short = System.BitConverter.GetBytes(Convert.ToUInt32(ParametersValue));
-                tag[0] = tag_short[3];
-                tag[1] = tag_short[2];
-                tag[2] = tag_short[1];
-                tag[3] = tag_short[0];
+                valueBytes = System.BitConverter.GetBytes(Convert.ToUInt32(ParametersValue));
+                tag[0] = valueBytes[3];
+                tag[1] = valueBytes[2];
+                tag[2] = valueBytes[1];
+                tag[3] = valueBytes[0];
             }
 
 
@@ -437,7 +437,7 @@ namespace G120XAPN_parameter_modify
             parameterNumber = Convert.ToInt32(parameterNo);
             // The address must match the read side: area 0x84, block = parameter number, offset =
             // ObjectNO * 1024 + index, 4 bytes.
-            multiVars.Add(0x84, 2, parameterNumber, ObjectNO * 1024 + parameterIndex, 4, ref tag);
+            multiVars.Add(S7Consts.S7AreaDB, 2, parameterNumber, ObjectNO * 1024 + parameterIndex, 4, ref tag);
 
 
             Result = multiVars.Write();
@@ -599,9 +599,8 @@ namespace G120XAPN_parameter_modify
             // connection-failure message box is open do nothing.
             timer1.Interval = 100;
             timer1.Start();
-            int i = 1;
             // Rack 0, slot 0. Sharp7 returns 0 on success.
-            i = G120XA.ConnectTo(IpAddress, 0, 0);
+            int i = G120XA.ConnectTo(IpAddress, 0, 0);
             if (i == 0)
             {
                 WriteLog("成功建立与G120XA变频器的通讯");
@@ -616,8 +615,6 @@ namespace G120XAPN_parameter_modify
 
             toolStripStatusLabel1.Text = "";
 
-            string currentdir = System.Environment.CurrentDirectory;
-            DirectoryInfo workdir = Directory.GetParent(currentdir);
             dt = ReadExcelByNPOI(@"C:\Siemens Drive\G120XA parameter list-202008_V1.03Cn.xlsx", true);
             // The list could not be read; ReadExcelByNPOI has logged why.
             if (dt == null)
@@ -808,7 +805,7 @@ namespace G120XAPN_parameter_modify
         public bool Check_input()
         {
             bool check_pass = false;
-            int count = 0;
+            int dot_count = 0;
             int minus_count = 0;
             string para_value = dataGridView1.Rows[Paralist_Row].Cells[3].Value.ToString();
             for (int i = 0; i <= para_value.Length - 1; i++)
@@ -817,14 +814,14 @@ namespace G120XAPN_parameter_modify
             }
             for (int i = 0; i <= para_value.Length - 1; i++)
             {
-                if (para_value.Substring(i, 1) == ".") count++;
+                if (para_value.Substring(i, 1) == ".") dot_count++;
             }
 
 
             if (data_type == "U16" || data_type == "U32" || data_type == "U8" || data_type == "I16")
             {
 
-                if (count == 0)
+                if (dot_count == 0)
                 {
                     check_pass = true;
                 }
@@ -836,7 +833,7 @@ namespace G120XAPN_parameter_modify
             }
             if (data_type == "BICO")
             {
-                if (count < 2 && minus_count < 1)
+                if (dot_count < 2 && minus_count < 1)
                 {
                     check_pass = true;
                 }
@@ -849,7 +846,7 @@ namespace G120XAPN_parameter_modify
 
             if (data_type == "Float")
             {
-                if (count < 2 && minus_count < 2)
+                if (dot_count < 2 && minus_count < 2)
                 {
                     check_pass = true;
                 }
@@ -865,18 +862,17 @@ namespace G120XAPN_parameter_modify
 
         public string parameterValueBICO_toString(string inputvalue)
         {
-            string tempstr = inputvalue;
-            int last_num = tempstr.Length;
+            int last_num = inputvalue.Length;
             int dot_position;
             ushort upper_num = 0;//上16位
             ushort down_num = 0;//下16位
             string BICO_string = "00000000";
 
 
-            if (tempstr.Contains("."))
+            if (inputvalue.Contains("."))
             {
-                dot_position = tempstr.Trim().ToString().IndexOf('.');
-                if (tempstr.Substring(0, 1) == ".")
+                dot_position = inputvalue.Trim().IndexOf('.');
+                if (inputvalue.Substring(0, 1) == ".")
                 {
                     upper_num = 0;
                 }
@@ -884,7 +880,7 @@ namespace G120XAPN_parameter_modify
                 {
                     try
                     {
-                        upper_num = ushort.Parse(tempstr.Substring(0, dot_position));
+                        upper_num = ushort.Parse(inputvalue.Substring(0, dot_position));
                     }
                     catch
                     {
@@ -897,7 +893,7 @@ namespace G120XAPN_parameter_modify
 
                 }
 
-                if (tempstr.Substring(tempstr.Length - 1, 1) == ".")
+                if (inputvalue.Substring(inputvalue.Length - 1, 1) == ".")
                 {
                     down_num = 0;
                 }
@@ -905,7 +901,7 @@ namespace G120XAPN_parameter_modify
                 {
                     try
                     {
-                        down_num = ushort.Parse(tempstr.Substring(dot_position + 1, last_num - dot_position - 1));
+                        down_num = ushort.Parse(inputvalue.Substring(dot_position + 1, last_num - dot_position - 1));
                     }
                     catch
                     {
@@ -922,7 +918,7 @@ namespace G120XAPN_parameter_modify
             {
                 try
                 {
-                    upper_num = ushort.Parse(tempstr);
+                    upper_num = ushort.Parse(inputvalue);
                 }
                 catch
                 {
@@ -972,7 +968,7 @@ namespace G120XAPN_parameter_modify
 
         public string BicoToString(int DriveObjectNo, int BICO_Para, int BICO_index)
         {
-            string resule = null;
+            string result = null;
             string upper = Convert.ToString(BICO_Para, 2);
             upper = upper.PadLeft(16, '0');
 
@@ -985,9 +981,9 @@ namespace G120XAPN_parameter_modify
             // Packs the 32-bit BICO word as 16 bits of parameter, 6 bits of drive object and 10
             // bits of index. BicoToString(63, 722, 3) = 722 * 65536 + 63 * 1024 + 3 = 47381507.
             // Each field must fit its width, or the binary string grows past 32 digits.
-            resule = Convert.ToUInt32(upper + medium + downer, 2).ToString();
+            result = Convert.ToUInt32(upper + medium + downer, 2).ToString();
 
-            return resule;
+            return result;
 
         }
 
@@ -1073,11 +1069,11 @@ namespace G120XAPN_parameter_modify
 
         private void dataGridView1_CellEndEdit(object sender, DataGridViewCellEventArgs e)
         {
-            String parmeterValue = "";
+            String parameterValue = "";
             bool Precondition = false;
             if (dataGridView1.Rows[Paralist_Row].Cells[3].Value != null)
             {
-                parmeterValue = dataGridView1.Rows[Paralist_Row].Cells[3].Value.ToString();
+                parameterValue = dataGridView1.Rows[Paralist_Row].Cells[3].Value.ToString();
                 // The check and the write take the edited row's own parameter, data type and index.
                 if (dataGridView1.Rows[Paralist_Row].Cells[0].Value != null && para_row_location(dataGridView1.Rows[Paralist_Row].Cells[0].Value.ToString().Replace("r", "").Replace("p", "").Trim()))
                 {
@@ -1088,7 +1084,7 @@ namespace G120XAPN_parameter_modify
             }
             // Writes only when the value differs from the one captured in CellBeginEdit and
             // check_wrp_precondition passes.
-            if (parmeterValue != Previous_Value & Precondition == true)
+            if (parameterValue != Previous_Value & Precondition == true)
             {
                 Write_Parameter();
             }
@@ -1151,19 +1147,19 @@ namespace G120XAPN_parameter_modify
         public int P10_Value()//P10
         {
 
-            int demand_index = 0;
-            string[] demand_str = ReadInverterSingleParameterwithIndexbyS7("10", "I16", 0, 2);
+            int p10_value = 0;
+            string[] values = ReadInverterSingleParameterwithIndexbyS7("10", "I16", 0, 2);
 
-            demand_index = int.Parse(demand_str[0]);
-            return demand_index;
+            p10_value = int.Parse(values[0]);
+            return p10_value;
 
         }
         public int r2_Value()//r2
         {
             int r2_value = 0;
-            string[] demand_str = ReadInverterSingleParameterwithIndexbyS7("2", "I16", 0, 2);
+            string[] values = ReadInverterSingleParameterwithIndexbyS7("2", "I16", 0, 2);
 
-            r2_value = int.Parse(demand_str[0]);
+            r2_value = int.Parse(values[0]);
             return r2_value;
 
         }
@@ -1177,21 +1173,21 @@ namespace G120XAPN_parameter_modify
             }
             else
             {
-                string newPath = AppDomain.CurrentDomain.BaseDirectory + "Log";
-                if (!Directory.Exists(newPath))
+                string logDir = AppDomain.CurrentDomain.BaseDirectory + "Log";
+                if (!Directory.Exists(logDir))
                 {
-                    Directory.CreateDirectory(newPath);
+                    Directory.CreateDirectory(logDir);
                 }
 
                 // One file per day, in a Log folder under the application's base directory.
                 string path = AppDomain.CurrentDomain.BaseDirectory + "Log\\" + DateTime.Now.ToString("yyyy-MM-dd") + ".txt";
                 try
                 {
-                    string result = "消息：" + msg + "\n";
-                    result += "时间：" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\n";
-                    result += "**************************************************\n";
+                    string entry = "消息：" + msg + "\n";
+                    entry += "时间：" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\n";
+                    entry += "**************************************************\n";
 
-                    File.AppendAllText(path, result);
+                    File.AppendAllText(path, entry);
                 }
                 catch (IOException)
                 {

@@ -23,9 +23,8 @@ namespace G120XA_Upload
         public void Upload_cn(string ip)
         {
            //连接gw120xa基本参数
-           int res = 1;
             //连接G120XA
-            res = G120XA.ConnectTo(ip,0,0);
+            int res = G120XA.ConnectTo(ip,0,0);
             // 0 means connected. On any other code the user is told and no output file is written.
             if (res == 0)
             {
@@ -41,47 +40,46 @@ namespace G120XA_Upload
             try
             {
                 string file_out = @"C:\Siemens Drive\OutputExcel.xlsx";
-                DataTable dt_t = new DataTable();
+                DataTable output = new DataTable();
                 //读取 excel
-                string filename_t;
-                filename_t= @"C:\Siemens Drive\G120XA parameter list-202008_V1.03Cn.xlsx";
-                DataTable data_t = ReadExcelByNPOI(filename_t, true);
+                string filename = @"C:\Siemens Drive\G120XA parameter list-202008_V1.03Cn.xlsx";
+                DataTable list = ReadExcelByNPOI(filename, true);
                 // The list could not be read; ReadExcelByNPOI has logged why.
-                if (data_t == null)
+                if (list == null)
                 {
                     System.Windows.Forms.MessageBox.Show("读取参数列表失败，请检查参数列表Excel是否处于关闭状态");
                     return;
                 }
                 // The three columns are left unnamed, so they take the DataTable default names, which
                 // become the header row of the output.
-                dt_t.Columns.Add();
-                dt_t.Columns.Add();
-                dt_t.Columns.Add();
-                for (int i_t = 0; i_t < data_t.Rows.Count; i_t++)
+                output.Columns.Add();
+                output.Columns.Add();
+                output.Columns.Add();
+                for (int i = 0; i < list.Rows.Count; i++)
                 {
-                    dt_t.Rows.Add();
-                    dt_t.Rows[i_t][0] = data_t.Rows[i_t][0];
-                    dt_t.Rows[i_t][1] = data_t.Rows[i_t][1];
+                    output.Rows.Add();
+                    output.Rows[i][0] = list.Rows[i][0];
+                    output.Rows[i][1] = list.Rows[i][1];
                     // The "r" or "p" prefix is stripped so that the rest parses with Convert.ToInt32
                     // in the reader; any other text left in the cell makes that parse throw.
-                    string G120XA_P_t = data_t.Rows[i_t][0].ToString().Replace("r", "").Replace("p", "").Trim();
+                    string parameterNo = list.Rows[i][0].ToString().Replace("r", "").Replace("p", "").Trim();
                     // A description tagged "BI:" or "CI:" overrides the type column, and the value is
                     // read as a U32 interconnection word.
-                    if (data_t.Rows[i_t][1].ToString().Contains("BI:") || data_t.Rows[i_t][1].ToString().Contains("CI:"))
+                    if (list.Rows[i][1].ToString().Contains("BI:") || list.Rows[i][1].ToString().Contains("CI:"))
                     {
                         // data_type is a field and is set again for every row before it is used.
                         data_type = "BICO";
                     }
                     else
                     {
-                        data_type = data_t.Rows[i_t][2].ToString();
+                        data_type = list.Rows[i][2].ToString();
                     }
 
-                    if (data_t.Rows[i_t][0].ToString().Contains("r"))
+                    if (list.Rows[i][0].ToString().Contains("r"))
                     {
                         // The reader has no 8-bit branch, so U8 is read as U16.
                         if (data_type == "U8") data_type = "U16";
-                        para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, data_type, 0, 2);
+                        para_value = ReadInverterSingleParameterwithIndexbyS7(parameterNo, data_type, 0, 2);
                         // The float goes through text and comes back with three decimals, so 50 is
                         // written as "50.000".
                         if (data_type == "Float" && para_value[0] != null)
@@ -95,22 +93,22 @@ namespace G120XA_Upload
                         switch (data_type)
                         {
                             case "U8":
-                                para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "U16", 0, 2);
+                                para_value = ReadInverterSingleParameterwithIndexbyS7(parameterNo, "U16", 0, 2);
                                 break;
                             case "U16":
-                                para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "U16", 0, 2);
+                                para_value = ReadInverterSingleParameterwithIndexbyS7(parameterNo, "U16", 0, 2);
                                 break;
                             case "U32":
-                                para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "U32", 0, 2);
+                                para_value = ReadInverterSingleParameterwithIndexbyS7(parameterNo, "U32", 0, 2);
                                 break;
                             case "I16":
-                                para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "I16", 0, 2);
+                                para_value = ReadInverterSingleParameterwithIndexbyS7(parameterNo, "I16", 0, 2);
                                 break;
                             case "I32":
-                                para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "I32", 0, 2);
+                                para_value = ReadInverterSingleParameterwithIndexbyS7(parameterNo, "I32", 0, 2);
                                 break;
                             case "Float":
-                                para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "Float", 0, 2);
+                                para_value = ReadInverterSingleParameterwithIndexbyS7(parameterNo, "Float", 0, 2);
                                 if (!(para_value[0] == null))
                                 {
                                     float data_float = Convert.ToSingle(para_value[0]);
@@ -118,16 +116,16 @@ namespace G120XA_Upload
                                 }
                                 break;
                             case "BICO":
-                                para_value = ReadInverterSingleParameterwithIndexbyS7(G120XA_P_t, "U32", 0, 2);
+                                para_value = ReadInverterSingleParameterwithIndexbyS7(parameterNo, "U32", 0, 2);
                                 para_value[0] = StringToBico(para_value[0]);
                                 break;
                         }
                     }
                 
                     // Only the first slot of the result goes to the output table.
-                    dt_t.Rows[i_t][2] = para_value[0];
+                    output.Rows[i][2] = para_value[0];
                 }
-                WriteExcelByNPOI(dt_t, file_out);
+                WriteExcelByNPOI(output, file_out);
             }
             finally
             {
@@ -146,19 +144,19 @@ namespace G120XA_Upload
             }
             // The upper 16 bits give the source parameter and the lowest 10 bits give the index;
             // bits 10 to 15 are dropped. For example, 4128773 is 63 * 65536 + 5 and gives "63.5".
-            string sBin1 = Convert.ToString(int.Parse(str), 2).PadLeft(32, '0');
+            string bits = Convert.ToString(int.Parse(str), 2).PadLeft(32, '0');
 
-            string b_t = sBin1.Substring(0, 16);
-            string b_n = sBin1.Substring(22, 10);
+            string sourceBits = bits.Substring(0, 16);
+            string indexBits = bits.Substring(22, 10);
 
-            uint n = Convert.ToUInt32(b_t, 2);
-            uint c = Convert.ToUInt32(b_n, 2);
+            uint source = Convert.ToUInt32(sourceBits, 2);
+            uint index = Convert.ToUInt32(indexBits, 2);
            
-            str_return = n.ToString()+"."+c.ToString() ;
+            str_return = source.ToString()+"."+index.ToString() ;
             // A source of 0 or 1 is written without an index, so 65536 gives "1".
-            if (n == 0 || n == 1)
+            if (source == 0 || source == 1)
             {
-                str_return = n.ToString();
+                str_return = source.ToString();
             }
             return str_return;
         }
@@ -345,22 +343,22 @@ namespace G120XA_Upload
 
             byte[][] buffer = new byte[16][];
             byte[] buffer_t = new byte[4];
-            int ParametreNumber;
+            int parameterNumber;
             S7MultiVar reader = new S7MultiVar(G120XA);
             for (int i = 0; i <= parameterIndex; i++)
             {
                 buffer[i] = new byte[4];
-                ParametreNumber = Convert.ToInt32(parameterNo);
+                parameterNumber = Convert.ToInt32(parameterNo);
 
                 // Every entry reads 4 bytes, using the parameter number as the DB number and a
                 // start of ObjectNO * 1024 + parameterIndex. With ObjectNO 2 and index 0, as every
                 // caller passes, the start is 2048.
-                reader.Add(132, 2, ParametreNumber, (ObjectNO * 1024 + parameterIndex), 4, ref buffer[i]);
+                reader.Add(S7Consts.S7AreaDB, 2, parameterNumber, (ObjectNO * 1024 + parameterIndex), 4, ref buffer[i]);
             }
             result = reader.Read();
             // Only the first item's result decides whether any value is converted.
-            string DLeft = G120XA.ErrorText(reader.Results[0]);
-            if (DLeft == "OK" && reader.Results[0] == 0)
+            string error = G120XA.ErrorText(reader.Results[0]);
+            if (error == "OK" && reader.Results[0] == 0)
             {
                 for (int i = 0; i <= parameterIndex; i++)
                 {
@@ -413,14 +411,14 @@ namespace G120XA_Upload
             if (LogBuffer == msg)
             { return; }       
 
-            string theLog = System.AppDomain.CurrentDomain.BaseDirectory + @"Log";
-            if (!Directory.Exists(theLog))
+            string logDir = System.AppDomain.CurrentDomain.BaseDirectory + @"Log";
+            if (!Directory.Exists(logDir))
             {
-                Directory.CreateDirectory(theLog);
+                Directory.CreateDirectory(logDir);
             }
 
             // One file per day, appended to, beside the executable.
-            string m_p = System.AppDomain.CurrentDomain.BaseDirectory + @"Log\" + DateTime.Now.ToString("yyyy-MM-dd") + ".txt";
+            string path = System.AppDomain.CurrentDomain.BaseDirectory + @"Log\" + DateTime.Now.ToString("yyyy-MM-dd") + ".txt";
             
             // An IOException, for example a locked log file, drops the message without stopping
             // the upload; other exceptions still propagate.
@@ -429,7 +427,7 @@ namespace G120XA_Upload
                 currentLog = "消息：" + msg + "\n";
                 currentLog = currentLog + "时间：" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "\n";
                 currentLog = currentLog + "**************************************************" + "\n";
-                System.IO.File.AppendAllText(m_p, currentLog);
+                System.IO.File.AppendAllText(path, currentLog);
             }
             catch (System.IO.IOException)
             {
