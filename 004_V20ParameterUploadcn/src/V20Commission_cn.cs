@@ -66,12 +66,11 @@ namespace V20_Parameter_Upload_cn
             String sendata = "020C00100A0000000004000000";
 
             sendata = GetBCCXorCode(sendata);
-            String receivedata = "";
             uss_Sendata(sendata);
             ussReceive();
             Thread.Sleep(200);
             uss_Sendata(sendata);
-            receivedata = ussReceive();
+            String receivedata = ussReceive();
             if (receivedata != null)
             {
                 // Substring(6, 1) throws if the reply is shorter than 7 hex characters, for
@@ -112,7 +111,7 @@ namespace V20_Parameter_Upload_cn
             xApp.ScreenUpdating = true;
             //打开工作簿  
             Excel.Workbook xBook = xApp.Workbooks.Open(fullname, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
-            Excel.Worksheet xSheet2 = xBook.Worksheets[1];
+            Excel.Worksheet xSheet = xBook.Worksheets[1];
 
             // Whatever the upload throws, Excel is closed, the drive set back to 9600 and the port
             // closed (finally below); the backup is saved only when the upload is complete.
@@ -142,8 +141,8 @@ namespace V20_Parameter_Upload_cn
                         string resp = ussReceive();
 
                        cmdObject.cmd_parts[cmdObject.cmd_parts.Count-1].resp = resp;
-                        string a = "";
-                       int ret = cmdObject.resolve_resp(cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1],ref a);
+                        string resp_value = "";
+                       int ret = cmdObject.resolve_resp(cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1],ref resp_value);
                         cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].ret = ret;
                         if(ret == 4)
                         {
@@ -158,21 +157,21 @@ namespace V20_Parameter_Upload_cn
                                 Thread.Sleep(200);
                                 uss_Sendata(s);
                                 cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].resp = ussReceive();
-                                ret = cmdObject.resolve_resp(cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1], ref a);
+                                ret = cmdObject.resolve_resp(cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1], ref resp_value);
                                 cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].ret = ret;
                             }
                             if (ret == 4)
                             {
-                                cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].resp_append = a;
+                                cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].resp_append = resp_value;
                                 cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].param_value = "错误001：参数上传出错";
                                 cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].para_numberWithStep = cmdObject.para_number + "[" + i.ToString() + "]";
-                                i = 255; ;
+                                i = 255;
                             }
                        
                         }
                         if (ret == 3) {
-                            cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].resp_append = a;
-                            cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].param_value = a ; // 读取得到参数
+                            cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].resp_append = resp_value;
+                            cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].param_value = resp_value ; // 读取得到参数
                             // Index 1 is the second send of step 0, the same slot the export loop
                             // reads first. So a parameter without indices is shown under its plain
                             // number.
@@ -184,15 +183,15 @@ namespace V20_Parameter_Upload_cn
                         else if (ret == 1) {
                             i = 255;
                         } else if (ret == -1) {
-                            cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].resp_append = a;
+                            cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].resp_append = resp_value;
                             cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].param_value = "错误002：参数上传出错";
                             cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].para_numberWithStep = cmdObject.para_number + "[" + i.ToString() + "]";
                             i = 255;
                         }
                         else if (ret == 0)
                         {
-                            cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].resp_append = a;
-                            cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].param_value = a;
+                            cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].resp_append = resp_value;
+                            cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].param_value = resp_value;
                             cmdObject.cmd_parts[cmdObject.cmd_parts.Count - 1].para_numberWithStep = cmdObject.para_number + "[" + i.ToString() + "]";
 
 
@@ -203,12 +202,12 @@ namespace V20_Parameter_Upload_cn
 
                 }
 
-                uint i1 = 0;
-                xSheet2.Cells[1, 1] = "参数号";
-                xSheet2.Cells[1, 2] = "解释";
-                xSheet2.Cells[1, 3] = "数据类型";
-                xSheet2.Cells[1, 4] = "可更改状态";
-                xSheet2.Cells[1, 5] = "参数值";
+                uint rows_written = 0;
+                xSheet.Cells[1, 1] = "参数号";
+                xSheet.Cells[1, 2] = "解释";
+                xSheet.Cells[1, 3] = "数据类型";
+                xSheet.Cells[1, 4] = "可更改状态";
+                xSheet.Cells[1, 5] = "参数值";
                 for (int c = 0; c < para.Count; c++)
                 {
 
@@ -221,23 +220,23 @@ namespace V20_Parameter_Upload_cn
                     for(int a=0; a < rows; a++)
                     {
 
-                        xSheet2.Cells[i1 + a + 2, 1] = para[c].cmd_parts[2 * a + 1].para_numberWithStep;
-                        xSheet2.Cells[i1 + a + 2, 2] = para[c].desc;
-                        xSheet2.Cells[i1 + a + 2, 3] = para[c].data_type;
-                        xSheet2.Cells[i1 + a + 2, 4] = para[c].chg_state;
+                        xSheet.Cells[rows_written + a + 2, 1] = para[c].cmd_parts[2 * a + 1].para_numberWithStep;
+                        xSheet.Cells[rows_written + a + 2, 2] = para[c].desc;
+                        xSheet.Cells[rows_written + a + 2, 3] = para[c].data_type;
+                        xSheet.Cells[rows_written + a + 2, 4] = para[c].chg_state;
 
-                        xSheet2.Cells[i1 + a + 2, 5] = para[c].cmd_parts[2 * a + 1].param_value;
+                        xSheet.Cells[rows_written + a + 2, 5] = para[c].cmd_parts[2 * a + 1].param_value;
 
                     }
                     //要加上步数
-                    i1 = i1 + Convert.ToUInt32(rows);
+                    rows_written = rows_written + Convert.ToUInt32(rows);
                 }
 
                 xBook.Save();
             }
             finally
             {
-                xSheet2 = null;
+                xSheet = null;
                 if (xApp != null)
                 {
 
@@ -272,45 +271,45 @@ namespace V20_Parameter_Upload_cn
 
         }
         //设置波特率
-        public void BaudRate(int temp_baudrate)
+        public void BaudRate(int baudrate)
         {
-            int temp_b_rate = 6;
+            int rate_code = 6;
 
-            if (temp_baudrate == 9600)
+            if (baudrate == 9600)
             {
-                temp_b_rate = 6;
+                rate_code = 6;
 
             }
 
-            else if (temp_baudrate == 19200)
+            else if (baudrate == 19200)
             {
-                temp_b_rate = 7;
+                rate_code = 7;
             }
-            else if (temp_baudrate == 38400)
+            else if (baudrate == 38400)
             {
-                temp_b_rate = 8;
+                rate_code = 8;
             }
-            else if (temp_baudrate == 57600)
+            else if (baudrate == 57600)
             {
-                temp_b_rate = 9;
+                rate_code = 9;
             }
-            else if (temp_baudrate == 76800)
+            else if (baudrate == 76800)
             {
-                temp_b_rate = 10;
+                rate_code = 10;
             }
-            else if (temp_baudrate == 93750)
+            else if (baudrate == 93750)
             {
-                temp_b_rate = 11;
+                rate_code = 11;
             }
-            else if (temp_baudrate == 115200)
+            else if (baudrate == 115200)
             {
-                temp_b_rate = 12;
+                rate_code = 12;
             }
 
             // Writes the baud-rate code from the if-chain into the drive. Rates not listed keep
             // code 6, the same code used for 9600. The command is sent twice, and each send also
             // reopens the port.
-            String baudandpari = "020C00200A8000" + temp_b_rate.ToString("X2").PadLeft(4, '0') + "04000000";
+            String baudandpari = "020C00200A8000" + rate_code.ToString("X2").PadLeft(4, '0') + "04000000";
             test(baudandpari);
             test(baudandpari);
         }
@@ -420,9 +419,8 @@ namespace V20_Parameter_Upload_cn
 
             // 定义正则表达式中分割数值左右边界的高亮正则表达式规则
             string pattern = @"..";
-            string temp_str = "";
             // 获得发送二进制数据分割后的List
-            temp_str = string.Join(" ", Regex.Matches(senddata, pattern).Cast<Match>().ToList());
+            string temp_str = string.Join(" ", Regex.Matches(senddata, pattern).Cast<Match>().ToList());
 
             temp_str = temp_str.Replace("0X", "");
 
@@ -436,14 +434,13 @@ namespace V20_Parameter_Upload_cn
             int count = 0;
             for (int i = 0; i < senddata.Length / 2; i++)
             {
-                int temp = 0;
                 if (dataArray[i] == "") continue;
-                temp = Convert.ToInt32(dataArray[i], 16);
+                int temp = Convert.ToInt32(dataArray[i], 16);
                 try
                 {
                     temp_buf[count] = Convert.ToByte(temp);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     MessageBox.Show("字节越界，请逐个字节输入！", "Error");
                     return;
@@ -492,9 +489,6 @@ namespace V20_Parameter_Upload_cn
             {
                 return null;
             }
-            // 将第二个字节转换成16进制字符串
-            Convert.ToInt32(buff[1].ToString("X2"), 16);
-
             result = result + buff[0].ToString("X2");
             result = result + buff[1].ToString("X2");
             // 以十六进制格式显示buf的剩余部分
@@ -502,7 +496,7 @@ namespace V20_Parameter_Upload_cn
             {
                 result = result + buff[j].ToString("X2");
             }
-            return result.ToString();
+            return result;
         }
         public string GetBCCXorCode(string noBCCdata)
         {
@@ -829,7 +823,7 @@ namespace V20_Parameter_Upload_cn
 
             // A step above 255 would give 3 hex digits and shift the frame. The caller only goes
             // up to 254.
-            string stesp = step.ToString("X2").PadLeft(2, '0');
+            string step_str = step.ToString("X2").PadLeft(2, '0');
             string tail = "04000000";
 
             CmdPartition part = new CmdPartition();
@@ -839,7 +833,7 @@ namespace V20_Parameter_Upload_cn
             part.mode = mode;
             part.param_id_str = param_str;
             part.index = index;
-            part.step_str = stesp;
+            part.step_str = step_str;
             part.append = append;
             part.tail = tail;
             // Each call appends its partition. The caller always reads the newest entry through
@@ -857,13 +851,13 @@ namespace V20_Parameter_Upload_cn
             // Pairs of hex digits are reversed before BitConverter because the drive sends the
             // most significant byte first and BitConverter on x86 expects least significant first.
             // Example: "3F800000" becomes 1.
-            var a = Regex.Matches(inputValue1, "[0-9A-Fa-f]{2}");
-            var info = new byte[a.Count];
-            for (int i = 0; i < info.Length; i++)
-                info[i] = byte.Parse(a[i].Value, System.Globalization.NumberStyles.AllowHexSpecifier);
+            var pairs = Regex.Matches(inputValue1, "[0-9A-Fa-f]{2}");
+            var bytes = new byte[pairs.Count];
+            for (int i = 0; i < bytes.Length; i++)
+                bytes[i] = byte.Parse(pairs[i].Value, System.Globalization.NumberStyles.AllowHexSpecifier);
 
             //转换成float
-            return BitConverter.ToSingle(info.Reverse().ToArray(), 0).ToString();
+            return BitConverter.ToSingle(bytes.Reverse().ToArray(), 0).ToString();
         }
 
         /// <summary>
@@ -873,21 +867,20 @@ namespace V20_Parameter_Upload_cn
         /// </summary>
         public string bicoToString(string inputValue2)
         {
-            string value1 = inputValue2.Substring(0, 4);
-            string value2 = inputValue2.Substring(4, 2);
-            string value3 = inputValue2.Substring(6, 2);
+            string param_hex = inputValue2.Substring(0, 4);
+            string index_hex = inputValue2.Substring(6, 2);
             string result_convert = "error";
-            if (value1 == "0000")
+            if (param_hex == "0000")
             {
                 result_convert = "0000";
             }
-            else if (value1 == "0001")
+            else if (param_hex == "0001")
             {
                 result_convert = "0001";
             }
             else
             {
-                result_convert = "r" + Convert.ToInt32(value1, 16).ToString() + "[" + Convert.ToInt32(value3, 16).ToString() + "]";
+                result_convert = "r" + Convert.ToInt32(param_hex, 16).ToString() + "[" + Convert.ToInt32(index_hex, 16).ToString() + "]";
             }
             return result_convert;
         }
@@ -905,10 +898,6 @@ namespace V20_Parameter_Upload_cn
             // reply at all, is reported as -1, a length error.
             if (part.resp == null || part.resp.Length < 14 + part.append.Length)
                 return -1; // 长度不足
-            string tag = part.resp.Substring(0, 2);
-            string len = part.resp.Substring(2, 2);
-            string node = part.resp.Substring(4, 2);
-
             // The single hex digit at position 6 is the high nibble of the reply's parameter word.
             // "7" marks an error reply, whose code sits at characters 16-17. Any other digit is
             // taken as a value reply.
